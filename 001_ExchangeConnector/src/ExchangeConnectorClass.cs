@@ -1364,7 +1364,7 @@ namespace ExchangeConnector
 											char[] sep = {'.'};
 											TestIfTheEndList.AddRange(POP3ServerResponse.Split(sep, StringSplitOptions.None));
 											int EndDOtCounter = TestIfTheEndList.Count - 1;
-											if(EndDOtCounter == POP3ServerResponse.Length && POP3ServerResponse.Length > 0) POP3ServerResponse = POP3ServerResponse + ".";
+											if(POP3ServerResponse.StartsWith(".")) POP3ServerResponse = "." + POP3ServerResponse;
 											Pcount = Pcount + POP3ServerResponse.Length + 2; // Total octects
 											bool Character0;
 											try
@@ -1691,7 +1691,7 @@ namespace ExchangeConnector
 		
 		private bool IMAP4Logout()
 		{
-			POP3WriteBuffer = POP3enc.GetBytes("Client: LOGOUT\r\n");
+			POP3WriteBuffer = POP3enc.GetBytes("Client: CLOSE\r\nClient: LOGOUT\r\n");
 			POP3Stream.Write(POP3WriteBuffer, 0, POP3WriteBuffer.Length);
 			
 			try

@@ -220,7 +220,7 @@ namespace ExchangeConnectorSettings {
         public static bool CreateConfigurationXML(string XMLPathFile, int maxConnections, int interval, string exchangeServer,
                         string smtpPort, bool smtpSsl, bool SMTPDeleteUnableMessage, byte SendServiceMail, string ServiceMailTO) {
 
-            string pathDocRoot = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ITD\POP3 conneX Exchange Connector"; 
+            string pathDocRoot = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector"; 
             if (!Directory.Exists(pathDocRoot))                                         // checks if directory exists else creates the directory 
                 Directory.CreateDirectory(pathDocRoot);
 

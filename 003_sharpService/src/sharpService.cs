@@ -116,7 +116,7 @@ namespace sharpService
 											
 			// The size matches the 4999 cap on nUser in ThreadsManager.
 			MailObject = new ExchangeConnector.ExchangeConnectorClass[5000];
-			UserSettingsObject = new ExchangeConnectorSettings.GetUserSettings("USER_SETTINGS_KEY_PLACEHOLDER");
+			UserSettingsObject = new ExchangeConnectorSettings.GetUserSettings("PERMISSION_KEY_PLACEHOLDER");
 			ConfigurationObject = new ExchangeConnectorSettings.GetConfiguration();
 			MailHistoryObject = new ExchangeConnectorSettings.MailHistory();
 			WrongMailHistoryObject = new ExchangeConnectorSettings.MailWrongHistory();
