@@ -818,7 +818,7 @@ namespace ExchangeConnectorSettings
                             break;
                         }
                         case 3:
-                        {ExeptionDetectFlag = true;break;}
+                        {ExeptionDetectFlag = true; PropertiesArray[j] = string.Empty; break;}
                     }
                 }
                 

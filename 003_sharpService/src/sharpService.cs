@@ -292,7 +292,7 @@ namespace sharpService
 			// One worker per user, up to maxConnections. For example, 3 users (nUser = 2) with a
 			// maximum of 10 gives 3 threads, while 30 users with a maximum of 10 gives 10.
 			nThreads = nMaxThread;
-			if (nUser <= nMaxThread)
+			if (nUser < nMaxThread)
 				nThreads = nUser + 1;
 						
 			// Users are dealt out round-robin, one row per pass. For example, with nUser = 4 and 2
@@ -410,6 +410,7 @@ namespace sharpService
 								{
 									// Both histories are read fresh before each run and handed to
 									// the connector object.
+									ArrayReadMessageID.Clear(); ArrayReadMessageIDDatetime.Clear(); ArrayReadWrongMessageID.Clear(); ArrayReadWrongMessageIDDatetime.Clear();
 									MailHistoryObject.ReadIDHistory(UserSettingsObject.Getmailbox_name[dThread[i,value]], UserSettingsObject.GetserverName[dThread[i,value]], ref ArrayReadMessageID, ref ArrayReadMessageIDDatetime);
 									MailObject[dThread[i,value]].HistoryReadMessageID = ArrayReadMessageID;
 									MailObject[dThread[i,value]].HistoryReadMessageDateTime = ArrayReadMessageIDDatetime;

@@ -1,0 +1,110 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ExchangeConnectorSettings;
+using Xunit;
+
+public class ServiceTests
+{
+    static sharpService.sharpService Start()
+    {
+        var service = new sharpService.sharpService();
+        Hosts.Call(service, "OnStart", new object[] { new string[0] });
+        return service;
+    }
+
+    // V1: start and stop
+    [Fact]
+    public void StartAndStop()
+    {
+        Hosts.Reset();
+        Hosts.WriteAppSettings(1);
+        var service = Start();
+        Assert.Contains("Service started.", Hosts.Log());
+        Hosts.Call(service, "OnStop");
+        Assert.Contains("Service stopped.", Hosts.Log());
+    }
+
+    // V2: scheduled download of every enabled mailbox; leave-on-server keeps mail and writes history
+    [Fact]
+    public void ScheduledDownload()
+    {
+        Hosts.Reset("alice", "bob", "carol");
+        Hosts.WriteAppSettings(0);
+        Hosts.AddProfile("alice", false, false);
+        Hosts.AddProfile("bob", true, true);
+        Hosts.AddProfile("carol", false, false, "wrong password");
+        string a = Hosts.Deliver("alice", "for alice"), b = Hosts.Deliver("bob", "for bob");
+        Hosts.Deliver("carol", "for carol");
+        var service = Start();
+        try
+        {
+            var sink = Hosts.WaitSink(2);
+            Thread.Sleep(1000);
+            Assert.Equal(2, Hosts.Sink().Count);
+            Assert.Contains(sink, m => m.Contains("X-Rcpt-Args: alice-rcpt@example.com") && m.Replace("\r\n", "\n").Contains(a.Replace("\r\n", "\n")));
+            Assert.Contains(sink, m => m.Contains("X-Rcpt-Args: bob-rcpt@example.com") && m.Replace("\r\n", "\n").Contains(b.Replace("\r\n", "\n")));
+            Assert.Equal(0, Hosts.InMailbox("alice"));
+            Assert.Equal(1, Hosts.InMailbox("bob"));
+            Assert.Equal(1, Hosts.InMailbox("carol"));
+            Assert.Contains("bob:127.0.0.1", File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml"));
+            for (int i = 0; i < 40 && !Hosts.Log().Contains("Error code: 602"); i++) Thread.Sleep(250); // dovecot delays a failed login
+            Assert.Contains("Error code: 602", Hosts.Log());
+        }
+        finally { Hosts.Call(service, "OnStop"); }
+    }
+
+    [Fact]
+    public void NothingDownloadedInHoursSwitchedOff()
+    {
+        Hosts.Reset("alice");
+        Hosts.WriteAppSettings(0);
+        new SetConfiguration().WriteHoursConfiguration(new bool[168]);
+        Hosts.AddProfile("alice", false, false);
+        Hosts.Deliver("alice", "waits");
+        var service = Start();
+        Thread.Sleep(3000);
+        Hosts.Call(service, "OnStop");
+        Assert.Empty(Hosts.Sink());
+        Assert.Equal(1, Hosts.InMailbox("alice"));
+    }
+
+    // one worker for two mailboxes: each mailbox is checked against its own history only
+    [Fact]
+    public void SharedWorkerKeepsHistoriesApart()
+    {
+        Hosts.Reset("bob", "carol");
+        Hosts.WriteAppSettings(0, 1);
+        Hosts.AddProfile("bob", true, true);
+        Hosts.AddProfile("carol", true, true);
+        Hosts.Deliver("bob", "first for bob");
+        Hosts.Deliver("bob", "second for bob");
+        Hosts.Deliver("carol", "first for carol");
+        var service = Start();
+        Hosts.WaitSink(3);
+        Hosts.Deliver("carol", "second for carol");
+        var sink = Hosts.WaitSink(4);
+        Hosts.Call(service, "OnStop");
+        Assert.Equal(2, sink.Count(m => m.Contains("X-Rcpt-Args: carol-rcpt@example.com")));
+    }
+
+    [Fact]
+    public void CorruptSettingsAreReported()
+    {
+        Hosts.Reset();
+        Hosts.WriteAppSettings(1);
+        File.WriteAllText(Hosts.Settings + "UserSettings.xml", "<usersettings><mailboxes>");
+        var service = Start();
+        Hosts.Call(service, "OnStop");
+        Assert.Contains("Error code: 803", Hosts.Log());
+
+        File.WriteAllText(Hosts.Settings + "AppSettings.xml", "<AppSettings><connection>");
+        DateTime before = DateTime.Now.AddSeconds(-1);
+        service = Start();
+        Hosts.Call(service, "OnStop");
+        Assert.Contains(new EventLog("Application").Entries.Cast<EventLogEntry>(), e => e.InstanceId == 804 && e.TimeGenerated >= before);
+    }
+}
