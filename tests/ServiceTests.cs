@@ -16,16 +16,20 @@ public class ServiceTests
         return service;
     }
 
-    // V1: start and stop
+    // V1: start and stop; after OnStop no worker downloads any more
     [Fact]
     public void StartAndStop()
     {
-        Hosts.Reset();
-        Hosts.WriteAppSettings(1);
+        Hosts.Reset("alice");
+        Hosts.WriteAppSettings(0);
+        Hosts.AddProfile("alice", false, false);
         var service = Start();
         Assert.Contains("Service started.", Hosts.Log());
         Hosts.Call(service, "OnStop");
         Assert.Contains("Service stopped.", Hosts.Log());
+        Hosts.Deliver("alice", "after stop");
+        Thread.Sleep(3000);
+        Assert.Empty(Hosts.Sink());
     }
 
     // V2: scheduled download of every enabled mailbox; leave-on-server keeps mail and writes history
@@ -89,6 +93,66 @@ public class ServiceTests
         var sink = Hosts.WaitSink(4);
         Hosts.Call(service, "OnStop");
         Assert.Equal(2, sink.Count(m => m.Contains("X-Rcpt-Args: carol-rcpt@example.com")));
+    }
+
+    // V3: 130 downloads now, outside the schedule
+    [Fact]
+    public void DownloadNowIgnoresSchedule()
+    {
+        Hosts.Reset("alice");
+        Hosts.WriteAppSettings(1);
+        new SetConfiguration().WriteHoursConfiguration(new bool[168]);
+        Hosts.AddProfile("alice", false, false);
+        Hosts.Deliver("alice", "now");
+        var service = Start();
+        Hosts.Call(service, "OnCustomCommand", 130);
+        Hosts.Call(service, "OnStop");
+        Assert.Single(Hosts.Sink());
+        Assert.Contains("Manual download started.", Hosts.Log());
+    }
+
+    // V3: 131 clears the history at the next download pass by the ClearHistory rules
+    [Fact]
+    public void ClearHistoryCommand()
+    {
+        Hosts.Reset("alice");
+        Hosts.WriteAppSettings(1);
+        new SetUserSettings().AppendUserSettings("alice-rcpt@example.com", "alice", "alice-secret", "127.0.0.1", Convert.ToInt32(Hosts.Pop3Port), false, false, 0, true, true, 2, 0, 0, "", "", "", false, "");
+        new MailHistory().WriteHistory("alice", "127.0.0.1", new ArrayList { "old", "new" }, new ArrayList { DateTime.Now.AddDays(-5).ToString(), DateTime.Now.ToString() });
+        new MailHistory().WriteHistory("removed", "127.0.0.1", new ArrayList { "x" }, new ArrayList { DateTime.Now.ToString() });
+        new MailWrongHistory().WriteHistory("alice", "127.0.0.1", new ArrayList { "bad" }, new ArrayList { DateTime.Now.ToString() });
+        var service = Start();
+        Hosts.Call(service, "OnCustomCommand", 131);
+        Hosts.Call(service, "OnCustomCommand", 130);
+        for (int i = 0; i < 20 && !Hosts.Log().Contains("history is been cleaned"); i++) Thread.Sleep(250);
+        Hosts.Call(service, "OnStop");
+        Assert.Contains("The mail download history is been cleaned.", Hosts.Log());
+        Assert.False(File.Exists(Hosts.Settings + "FailureHistory.xml"));
+        string history = File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml");
+        Assert.Contains("\"new\"", history);
+        Assert.DoesNotContain("\"old\"", history);
+        Assert.DoesNotContain("removed", history);
+    }
+
+    // V3: 129 and 128 reload the profiles and the global settings
+    [Fact]
+    public void ReloadCommands()
+    {
+        Hosts.Reset("alice");
+        new GetConfiguration();
+        new SetConfiguration().WriteConfiguration(0, 5, 1, "127.0.0.1", "1", false, false, false, "", true);
+        var service = Start();
+        Func<bool> reloading = () => (bool)typeof(sharpService.sharpService).GetField("UpdateConfigurationRequired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Hosts.AddProfile("alice", false, false);
+        Hosts.Call(service, "OnCustomCommand", 129);
+        for (int i = 0; i < 20 && reloading(); i++) Thread.Sleep(250);
+        Hosts.WriteAppSettings(1);
+        Hosts.Call(service, "OnCustomCommand", 128);
+        for (int i = 0; i < 20 && reloading(); i++) Thread.Sleep(250);
+        Hosts.Deliver("alice", "after reload");
+        Hosts.Call(service, "OnCustomCommand", 130);
+        Hosts.Call(service, "OnStop");
+        Assert.Single(Hosts.Sink());
     }
 
     [Fact]
