@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Microsoft.ManagementConsole;
-using POP3.conneX.Snapin.Properties;
 using ExchangeConnectorSettings;
 
 namespace POP3.conneX.Snapin

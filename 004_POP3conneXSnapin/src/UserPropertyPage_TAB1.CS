@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
-using Apps = ExchangeConnectorSettings.GetDefineApps;
 
 namespace POP3.conneX.Snapin 
 {
@@ -179,7 +178,13 @@ namespace POP3.conneX.Snapin
                 #region UI code
 
                 var UserSettings = new ExchangeConnectorSettings.SetUserSettings();
-                if (UserSettings.UpdateUserSettings(
+                // A new profile has no old key yet: it is appended, and one that exists is refused below.
+                if ((MEMMailboxName == string.Empty && UserSettings.AppendUserSettings(sRecipient, userPropertiesControl.sUserName,
+                    userPropertiesControl.sPassword, userPropertiesControl.sPOP3Server, userPropertiesControl.sPOP3Port, userPropertiesControl.sSSL,
+                    userPropertiesControl.sIgnoreInvalidCertificate, userPropertiesControl.sAuthenticationMode, userPropertiesControl.sEnable,
+                    userPropertiesControl.sLeaveMsgOnPOP3Server, userPropertiesControl.sDaysToLeaveOnServer, userPropertiesControl.sConnectTimeOut,
+                    sAutoDetectRecipient, sCustomHeaderList, sRoutingRecipients, sRoutingRules, userPropertiesControl.sProtocol, userPropertiesControl.sImapFolder))
+                    || UserSettings.UpdateUserSettings(
                     MEMMailboxName,
                     MEMServerName,
                     sRecipient,
