@@ -44,6 +44,12 @@ public static class Hosts
     public static void Reset(params string[] users)
     {
         if (Directory.Exists(Settings)) Directory.Delete(Settings, true);
+        ResetMail(users);
+    }
+
+    /// <summary>Empties the sink and the named mailboxes.</summary>
+    public static void ResetMail(params string[] users)
+    {
         foreach (string f in Directory.GetFiles(Dir + "/sink")) File.Delete(f);
         foreach (string u in users)
             foreach (string sub in new[] { "", "/new", "/cur" }) // UIDs start again at 1

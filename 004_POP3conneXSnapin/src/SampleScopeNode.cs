@@ -129,6 +129,7 @@ namespace POP3.conneX.Snapin
                     false, false, 0, true, false, 0, 0, false, "Inbox", string.Empty, 0, string.Empty, string.Empty, string.Empty);
                 UserPropertyPage_TAB2 recipient = new UserPropertyPage_TAB2(0, string.Empty, 0, string.Empty, string.Empty, string.Empty);
                 recipient.SettingTAB2Updated += new UserPropertyPage_TAB2.SettingTAB2UpdateHandler(general.UserPropertyPage_TAB2_ButtonApplyClicked);
+                general.Dirty = true;
                 propertyPageCollection.Add(general);
                 propertyPageCollection.Add(recipient);
             }

@@ -54,6 +54,7 @@ namespace ServiceManager
             service.Load(exe);
             service.Start();
             TcpListener listener = new TcpListener(IPAddress.Loopback, ServiceController.Port());
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             Console.WriteLine(service.ServiceName + " (" + service.DisplayName + ") " + service.State + "; service manager on 127.0.0.1:" + ServiceController.Port());
             while (true)
