@@ -12,7 +12,7 @@ using Xunit;
 /// The snap-in's pages in the console stand-in, against the service run by the service-manager
 /// stand-in.
 /// </summary>
-public class SnapinTests : IClassFixture<SnapinTests.Service>
+public partial class SnapinTests : IClassFixture<SnapinTests.Service>
 {
     public class Service : IDisposable
     {

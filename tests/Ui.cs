@@ -35,7 +35,8 @@ public static class Ui
                     texts.Add((string)text.GetValue(form));
                     form.DialogResult = reply;
                 }
-                else if (answer != null) answer(form);
+                // answered from the message loop, not inside the tick, so that the windows it opens are answered too
+                else if (answer != null) form.BeginInvoke((MethodInvoker)delegate { answer(form); });
                 else form.Close();
             }
         };
