@@ -15,6 +15,9 @@ using POP3.conneX.Snapin;
 /// </summary>
 public static class Ui
 {
+    private static readonly List<System.Windows.Forms.Timer> Running = new List<System.Windows.Forms.Timer>();
+    private static readonly HashSet<Form> Handled = new HashSet<Form>();
+
     /// <summary>
     /// Runs body; each modal window it opens goes to answer, message boxes are answered with reply
     /// and their texts returned.
@@ -22,13 +25,13 @@ public static class Ui
     public static List<string> Run(System.Action body, DialogResult reply = DialogResult.OK, Action<Form> answer = null)
     {
         List<string> texts = new List<string>();
-        HashSet<Form> handled = new HashSet<Form>();
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         timer.Tick += delegate
         {
+            if (Running.Last() != timer) return; // the innermost Run answers
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                if (!form.Visible || !form.Modal || !handled.Add(form)) continue;
+                if (!form.Visible || !form.Modal || !Handled.Add(form)) continue;
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                 if (text != null)
                 {
@@ -40,9 +43,10 @@ public static class Ui
                 else form.Close();
             }
         };
+        Running.Add(timer);
         timer.Start();
         try { body(); }
-        finally { timer.Dispose(); }
+        finally { timer.Dispose(); Running.Remove(timer); }
         return texts;
     }
 
@@ -60,9 +64,14 @@ public static class Ui
         }
     }
 
+    /// <summary>Clicks the button, showing its tab first as a user would.</summary>
     public static void Click(Control parent, string text)
     {
-        Find<Button>(parent, b => b.Text.Replace("&", "") == text).PerformClick();
+        Button button = Find<Button>(parent, b => b.Text.Replace("&", "") == text);
+        for (Control c = button; c != null; c = c.Parent)
+            if (c is TabPage) ((TabControl)c.Parent).SelectedTab = (TabPage)c;
+        for (int i = 0; i < 40 && !button.FindForm().Enabled; i++) { Application.DoEvents(); Thread.Sleep(50); }
+        button.PerformClick();
     }
 
     public static T Field<T>(object target, string name)

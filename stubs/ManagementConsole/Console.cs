@@ -45,24 +45,8 @@ namespace Microsoft.ManagementConsole
             tree.ExpandAll();
             tree.AfterSelect += delegate { ShowNode((ScopeNode)tree.SelectedNode.Tag); };
             Timer timer = new Timer { Interval = 500, Enabled = true };
-            timer.Tick += delegate { if (shown != version) ShowActions(); Reenable(); };
+            timer.Tick += delegate { if (shown != version) ShowActions(); };
             tree.SelectedNode = tree.Nodes[0];
-        }
-
-        /// <summary>
-        /// Mono leaves the windows under a modal dialog disabled when the dialog is disposed instead
-        /// of closed (RoutingRoules does so); once no other modal dialog is open they are enabled again.
-        /// </summary>
-        private static void Reenable()
-        {
-            List<Form> forms = new List<Form>();
-            foreach (Form form in Application.OpenForms) forms.Add(form);
-            for (int i = 0; i < forms.Count; i++)
-            {
-                bool blocked = false;
-                for (int j = i + 1; j < forms.Count; j++) blocked |= forms[j].Visible && forms[j].Modal;
-                if (!forms[i].Enabled && !blocked) forms[i].Enabled = true;
-            }
         }
 
         /// <summary>Something the actions pane shows has changed.</summary>

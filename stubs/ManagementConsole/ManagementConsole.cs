@@ -255,9 +255,29 @@ namespace Microsoft.ManagementConsole
         {
             PropertySheet sheet = new PropertySheet(title, pages);
             foreach (PropertyPage page in pages) page.OnInitialize();
+            Timer timer = new Timer { Interval = 250 };
+            timer.Tick += delegate { Reenable(); };
+            timer.Start();
             sheet.form.ShowDialog();
+            timer.Dispose();
             foreach (PropertyPage page in pages) page.OnDestroy();
             return sheet;
+        }
+
+        /// <summary>
+        /// Mono leaves the windows under a modal dialog disabled when the dialog is disposed instead
+        /// of closed (RoutingRoules does so); once no later modal dialog is open they are enabled again.
+        /// </summary>
+        private static void Reenable()
+        {
+            Form[] forms = new Form[Application.OpenForms.Count];
+            ((System.Collections.ICollection)Application.OpenForms).CopyTo(forms, 0);
+            for (int i = 0; i < forms.Length; i++)
+            {
+                bool blocked = false;
+                for (int j = i + 1; j < forms.Length; j++) blocked |= forms[j].Visible && forms[j].Modal;
+                if (!forms[i].Enabled && !blocked) forms[i].Enabled = true;
+            }
         }
 
         public PropertyPage GetPropertyPage(int pageIndex)
