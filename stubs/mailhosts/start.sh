@@ -6,6 +6,7 @@
 #    in $MAILHOSTS_DIR/sink.
 # Ports and folders come from ./mailhosts.conf. "start.sh stop" stops both.
 set -e
+PATH=$PATH:/usr/sbin:/sbin
 HERE=$(cd "$(dirname "$0")" && pwd)
 . "$HERE/mailhosts.conf"
 [ "$(id -u)" = 0 ] && SUDO= || SUDO=sudo
