@@ -1,11 +1,14 @@
 // Stand-in for the Windows Service Control Manager (Mono's ServiceController throws
-// NotImplementedException on Linux). It runs the first ServiceBase type of a service exe in its own
-// application domain (with the exe's own .config), as installed by the exe's ServiceInstaller, starts
-// it, and answers START, STOP, STATUS and COMMAND requests from ServiceController on a loopback port
-// taken from this program's App.config (ServiceManagerPort).
+// NotImplementedException on Linux). Each start runs the first ServiceBase type of a service exe in a
+// service process of its own (this program with --service, the service in an application domain with
+// the exe's own .config), under the name and display name the exe's ServiceInstaller gives it; a stop
+// calls OnStop and ends that process. The host answers START, STOP, STATUS and COMMAND requests from
+// ServiceController (OnStart, OnStop and OnCustomCommand are called through reflection) on a loopback
+// port taken from this program's App.config (ServiceManagerPort).
 //   mono ServiceManager.exe <service.exe>                  host and start the service
 //   mono ServiceManager.exe <service name> status|start|stop|<command number>
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,8 +20,17 @@ namespace ServiceManager
 {
     public class ServiceHost
     {
+        private static string exe;
+        private static Process service;
+        private static string serviceName, displayName;
+
         static int Main(string[] args)
         {
+            if (args.Length == 2 && args[0] == "--service")
+            {
+                RunService(Path.GetFullPath(args[1]));
+                return 0;
+            }
             if (args.Length == 1 && args[0].EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
             {
                 Host(Path.GetFullPath(args[0]));
@@ -46,17 +58,14 @@ namespace ServiceManager
             }
         }
 
-        static void Host(string exe)
+        static void Host(string serviceExe)
         {
-            AppDomainSetup setup = new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(exe), ConfigurationFile = exe + ".config" };
-            AppDomain domain = AppDomain.CreateDomain("service", null, setup);
-            Runner service = (Runner)domain.CreateInstanceFromAndUnwrap(typeof(Runner).Assembly.Location, typeof(Runner).FullName);
-            service.Load(exe);
-            service.Start();
+            exe = serviceExe;
+            Start();
             TcpListener listener = new TcpListener(IPAddress.Loopback, ServiceController.Port());
             listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
-            Console.WriteLine(service.ServiceName + " (" + service.DisplayName + ") " + service.State + "; service manager on 127.0.0.1:" + ServiceController.Port());
+            Console.WriteLine(serviceName + " (" + displayName + ") " + State() + "; service manager on 127.0.0.1:" + ServiceController.Port());
             while (true)
             {
                 using (TcpClient client = listener.AcceptTcpClient())
@@ -64,40 +73,99 @@ namespace ServiceManager
                     StreamReader reader = new StreamReader(client.GetStream());
                     StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
                     string[] request = (reader.ReadLine() ?? string.Empty).Split(' ');
-                    writer.WriteLine(Answer(service, request));
+                    writer.WriteLine(Answer(request));
                 }
             }
         }
 
-        static string Answer(Runner service, string[] request)
+        /// <summary>Starts the service process; it answers with the service's names once OnStart has run.</summary>
+        static void Start()
         {
-            if (request.Length < 2 || request[1] != service.ServiceName)
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + typeof(ServiceHost).Assembly.Location + "\" --service \"" + exe + "\"");
+            info.UseShellExecute = false;
+            info.RedirectStandardInput = info.RedirectStandardOutput = true;
+            service = Process.Start(info);
+            string[] names = Tell(string.Empty).Split('\t');
+            if (names.Length < 2) { service = null; throw new InvalidOperationException(names[0]); }
+            serviceName = names[0];
+            displayName = names[1];
+        }
+
+        static string Tell(string request)
+        {
+            if (request.Length > 0) service.StandardInput.WriteLine(request);
+            string reply = service.StandardOutput.ReadLine();
+            return reply ?? "The service process has ended.";
+        }
+
+        static ServiceControllerStatus State()
+        {
+            if (service != null && service.HasExited) service = null;
+            return service == null ? ServiceControllerStatus.Stopped : ServiceControllerStatus.Running;
+        }
+
+        static string Answer(string[] request)
+        {
+            if (request.Length < 2 || request[1] != serviceName)
                 return "ERROR The service " + (request.Length > 1 ? request[1] : string.Empty) + " is not installed.";
             try
             {
                 switch (request[0])
                 {
                     case "START":
-                        if (service.State == ServiceControllerStatus.Running) return "ERROR An instance of the service is already running.";
-                        service.Start();
+                        if (State() == ServiceControllerStatus.Running) return "ERROR An instance of the service is already running.";
+                        Start();
                         break;
                     case "STOP":
-                        if (service.State != ServiceControllerStatus.Running) return "ERROR The service has not been started.";
-                        service.Stop();
+                        if (State() != ServiceControllerStatus.Running) return "ERROR The service has not been started.";
+                        Tell("STOP");
+                        service.WaitForExit();
+                        service = null;
                         break;
                     case "COMMAND":
-                        if (service.State != ServiceControllerStatus.Running) return "ERROR The service has not been started.";
-                        int command = Convert.ToInt32(request[2]);
-                        // the service handles a control request on its own thread, the caller does not wait for it
-                        new Thread(() => service.Command(command)).Start();
+                        if (State() != ServiceControllerStatus.Running) return "ERROR The service has not been started.";
+                        Tell("COMMAND " + Convert.ToInt32(request[2]));
                         break;
                 }
             }
             catch (Exception e)
             {
-                return "ERROR " + (e.InnerException ?? e).Message.Replace("\n", " ");
+                return "ERROR " + e.Message.Replace("\n", " ");
             }
-            return service.State + "\t" + service.DisplayName;
+            return State() + "\t" + displayName;
+        }
+
+        /// <summary>
+        /// The service process: OnStart, then STOP (OnStop, and the process ends) and COMMAND
+        /// (OnCustomCommand on a thread of its own, the caller does not wait for it) from the host.
+        /// </summary>
+        static void RunService(string serviceExe)
+        {
+            AppDomainSetup setup = new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(serviceExe), ConfigurationFile = serviceExe + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("service", null, setup);
+            Runner runner = (Runner)domain.CreateInstanceFromAndUnwrap(typeof(Runner).Assembly.Location, typeof(Runner).FullName);
+            try
+            {
+                runner.Load(serviceExe);
+                runner.Start();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine((e.InnerException ?? e).Message.Replace("\n", " "));
+                Environment.Exit(1);
+            }
+            Console.WriteLine(runner.ServiceName + "\t" + runner.DisplayName);
+            string request;
+            while ((request = Console.ReadLine()) != null && request != "STOP")
+            {
+                int command = Convert.ToInt32(request.Substring("COMMAND ".Length));
+                new Thread(() => runner.Command(command)).Start();
+                Console.WriteLine("OK");
+            }
+            runner.Stop();
+            Console.WriteLine("STOPPED");
+            Console.Out.Flush();
+            Environment.Exit(0);
         }
     }
 
@@ -105,14 +173,8 @@ namespace ServiceManager
     public class Runner : MarshalByRefObject
     {
         private object service;
-
-        public Runner()
-        {
-            State = ServiceControllerStatus.Stopped;
-        }
         public string ServiceName { get; private set; }
         public string DisplayName { get; private set; }
-        public ServiceControllerStatus State { get; private set; }
 
         public void Load(string exe)
         {
@@ -137,13 +199,11 @@ namespace ServiceManager
         public void Start()
         {
             Call("OnStart", new object[] { new string[0] });
-            State = ServiceControllerStatus.Running;
         }
 
         public void Stop()
         {
             Call("OnStop");
-            State = ServiceControllerStatus.Stopped;
         }
 
         public void Command(int command)
