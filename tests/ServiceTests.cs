@@ -158,17 +158,21 @@ public class ServiceTests
     [Fact]
     public void CorruptSettingsAreReported()
     {
+        // OnStart stops the service itself (ServiceBase.Stop runs OnStop, which throws when no worker was started yet)
+        System.Action startAndStop = () =>
+        {
+            try { Hosts.Call(Start(), "OnStop"); }
+            catch (System.Reflection.TargetInvocationException) { }
+        };
         Hosts.Reset();
         Hosts.WriteAppSettings(1);
         File.WriteAllText(Hosts.Settings + "UserSettings.xml", "<usersettings><mailboxes>");
-        var service = Start();
-        Hosts.Call(service, "OnStop");
+        startAndStop();
         Assert.Contains("Error code: 803", Hosts.Log());
 
         File.WriteAllText(Hosts.Settings + "AppSettings.xml", "<AppSettings><connection>");
         DateTime before = DateTime.Now.AddSeconds(-1);
-        service = Start();
-        Hosts.Call(service, "OnStop");
+        startAndStop();
         Assert.Contains(new EventLog("Application").Entries.Cast<EventLogEntry>(), e => e.InstanceId == 804 && e.TimeGenerated >= before);
     }
 }
