@@ -84,6 +84,11 @@ public static class Hosts
         return Sink();
     }
 
+    public static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 40 && !done(); i++) Thread.Sleep(250);
+    }
+
     public static string Log()
     {
         return File.Exists(Settings + "EventLog.log") ? File.ReadAllText(Settings + "EventLog.log") : string.Empty;

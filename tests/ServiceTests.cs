@@ -54,8 +54,9 @@ public class ServiceTests
             Assert.Equal(0, Hosts.InMailbox("alice"));
             Assert.Equal(1, Hosts.InMailbox("bob"));
             Assert.Equal(1, Hosts.InMailbox("carol"));
+            Hosts.Until(() => File.Exists(Hosts.Settings + "MailDownloadHistory.xml") && File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml").Contains("bob:127.0.0.1"));
             Assert.Contains("bob:127.0.0.1", File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml"));
-            for (int i = 0; i < 40 && !Hosts.Log().Contains("Error code: 602"); i++) Thread.Sleep(250); // dovecot delays a failed login
+            Hosts.Until(() => Hosts.Log().Contains("Error code: 602")); // dovecot delays a failed login
             Assert.Contains("Error code: 602", Hosts.Log());
         }
         finally { Hosts.Call(service, "OnStop"); }
@@ -124,7 +125,7 @@ public class ServiceTests
         var service = Start();
         Hosts.Call(service, "OnCustomCommand", 131);
         Hosts.Call(service, "OnCustomCommand", 130);
-        for (int i = 0; i < 20 && !Hosts.Log().Contains("history is been cleaned"); i++) Thread.Sleep(250);
+        Hosts.Until(() => Hosts.Log().Contains("history is been cleaned"));
         Hosts.Call(service, "OnStop");
         Assert.Contains("The mail download history is been cleaned.", Hosts.Log());
         Assert.False(File.Exists(Hosts.Settings + "FailureHistory.xml"));
@@ -145,10 +146,10 @@ public class ServiceTests
         Func<bool> reloading = () => (bool)typeof(sharpService.sharpService).GetField("UpdateConfigurationRequired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         Hosts.AddProfile("alice", false, false);
         Hosts.Call(service, "OnCustomCommand", 129);
-        for (int i = 0; i < 20 && reloading(); i++) Thread.Sleep(250);
+        Hosts.Until(() => !reloading());
         Hosts.WriteAppSettings(1);
         Hosts.Call(service, "OnCustomCommand", 128);
-        for (int i = 0; i < 20 && reloading(); i++) Thread.Sleep(250);
+        Hosts.Until(() => !reloading());
         Hosts.Deliver("alice", "after reload");
         Hosts.Call(service, "OnCustomCommand", 130);
         Hosts.Call(service, "OnStop");

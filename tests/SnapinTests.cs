@@ -41,11 +41,6 @@ public partial class SnapinTests : IClassFixture<SnapinTests.Service>
         SampleScopeNode.mySC.Start();
     }
 
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 40 && !done(); i++) Thread.Sleep(250);
-    }
-
     // S1: the status page shows the running service, and start is offered only when it is stopped
     [Fact]
     public void StatusPage()
@@ -57,7 +52,7 @@ public partial class SnapinTests : IClassFixture<SnapinTests.Service>
         Assert.False(view.ScopeNode.ActionsPaneItems.First(a => (string)a.Tag == "StartService").Enabled);
         Assert.True(view.ScopeNode.ActionsPaneItems.First(a => (string)a.Tag == "StopService").Enabled);
         TextBox diagnosis = Ui.Field<TextBox>(view.Control, "TxtErrorDetails");
-        Until(() => { Hosts.Call(view.Control, "onElapsedTime", null, null); return diagnosis.Text.Length > 0; });
+        Hosts.Until(() => { Hosts.Call(view.Control, "onElapsedTime", null, null); return diagnosis.Text.Length > 0; });
         Assert.Contains("Unable to locate any Exchange recipient", Ui.Field<TextBox>(view.Control, "TxtErrorDetails").Text);
     }
 
@@ -81,10 +76,10 @@ public partial class SnapinTests : IClassFixture<SnapinTests.Service>
         Hosts.Deliver("alice", "download now");
         Ui.Action(node, "DownloadNow");
         Assert.Single(Hosts.WaitSink(1));
-        Until(() => File.Exists(Hosts.Settings + "MailDownloadHistory.xml"));
+        Hosts.Until(() => File.Exists(Hosts.Settings + "MailDownloadHistory.xml"));
         Ui.Action(node, "ClearHistory");
         Ui.Action(node, "DownloadNow");
-        Until(() => Hosts.Log().Contains("history is been cleaned"));
+        Hosts.Until(() => Hosts.Log().Contains("history is been cleaned"));
         Assert.Contains("The mail download history is been cleaned.", Hosts.Log());
     }
 
