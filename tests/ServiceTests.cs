@@ -169,11 +169,14 @@ public class ServiceTests
         Hosts.WriteAppSettings(1);
         File.WriteAllText(Hosts.Settings + "UserSettings.xml", "<usersettings><mailboxes>");
         startAndStop();
+        Hosts.Until(() => Hosts.Log().Contains("Error code: 803"));
         Assert.Contains("Error code: 803", Hosts.Log());
 
         File.WriteAllText(Hosts.Settings + "AppSettings.xml", "<AppSettings><connection>");
         DateTime before = DateTime.Now.AddSeconds(-1);
         startAndStop();
-        Assert.Contains(new EventLog("Application").Entries.Cast<EventLogEntry>(), e => e.InstanceId == 804 && e.TimeGenerated >= before);
+        Func<bool> logged = () => new EventLog("Application").Entries.Cast<EventLogEntry>().Any(e => e.InstanceId == 804 && e.TimeGenerated >= before);
+        Hosts.Until(logged);
+        Assert.True(logged());
     }
 }
