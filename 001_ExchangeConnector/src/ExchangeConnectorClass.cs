@@ -1360,10 +1360,6 @@ namespace ExchangeConnector
 									{
 										if(ImapMode == true)
 										{
-											System.Collections.ArrayList TestIfTheEndList = new System.Collections.ArrayList();
-											char[] sep = {'.'};
-											TestIfTheEndList.AddRange(POP3ServerResponse.Split(sep, StringSplitOptions.None));
-											int EndDOtCounter = TestIfTheEndList.Count - 1;
 											if(POP3ServerResponse.StartsWith(".")) POP3ServerResponse = "." + POP3ServerResponse;
 											Pcount = Pcount + POP3ServerResponse.Length + 2; // Total octects
 											bool Character0;
