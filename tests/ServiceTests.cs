@@ -51,11 +51,13 @@ public class ServiceTests
             Assert.Equal(2, Hosts.Sink().Count);
             Assert.Contains(sink, m => m.Contains("X-Rcpt-Args: alice-rcpt@example.com") && m.Replace("\r\n", "\n").Contains(a.Replace("\r\n", "\n")));
             Assert.Contains(sink, m => m.Contains("X-Rcpt-Args: bob-rcpt@example.com") && m.Replace("\r\n", "\n").Contains(b.Replace("\r\n", "\n")));
+            Hosts.Until(() => Hosts.InMailbox("alice") == 0);
             Assert.Equal(0, Hosts.InMailbox("alice"));
             Assert.Equal(1, Hosts.InMailbox("bob"));
             Assert.Equal(1, Hosts.InMailbox("carol"));
-            Hosts.Until(() => File.Exists(Hosts.Settings + "MailDownloadHistory.xml") && File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml").Contains("bob:127.0.0.1"));
-            Assert.Contains("bob:127.0.0.1", File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml"));
+            string history = ""; // each pass rewrites the file: keep the read that saw it whole
+            Hosts.Until(() => (history = File.Exists(Hosts.Settings + "MailDownloadHistory.xml") ? File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml") : "").Contains("bob:127.0.0.1"));
+            Assert.Contains("bob:127.0.0.1", history);
             Hosts.Until(() => Hosts.Log().Contains("Error code: 602")); // dovecot delays a failed login
             Assert.Contains("Error code: 602", Hosts.Log());
         }
