@@ -13,8 +13,7 @@ public partial class SnapinTests
     [Fact]
     public void ActivationRefusesInvalidCodes()
     {
-        Hosts.Reset();
-        new GetConfiguration();
+        Restart();
         new POP3conneXSnapIn();
         string stored = File.ReadAllText(Hosts.Settings + "Activation.xml");
         List<string> labels = null, messages = Ui.Run(() => new ActivationForm().ShowDialog(), DialogResult.OK, form =>

@@ -61,8 +61,7 @@ public partial class SnapinTests
     [Fact]
     public void HourGridButtons()
     {
-        Hosts.Reset();
-        new GetConfiguration();
+        Restart();
         bool[] schedule = Enumerable.Repeat(true, 168).ToArray();
         schedule[2 * 24 + 5] = false;
         new SetConfiguration().WriteHoursConfiguration(schedule);

@@ -16,6 +16,14 @@ public class ServiceTests
         return service;
     }
 
+    /// <summary>OnStop, then waits for the aborted workers, which may still be logging, so the next test starts clean.</summary>
+    static void Stop(sharpService.sharpService service)
+    {
+        Hosts.Call(service, "OnStop");
+        foreach (Thread worker in (Thread[])typeof(sharpService.sharpService).GetField("threads", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+            worker.Join(20000);
+    }
+
     // V1: start and stop; after OnStop no worker downloads any more
     [Fact]
     public void StartAndStop()
@@ -25,7 +33,7 @@ public class ServiceTests
         Hosts.AddProfile("alice", false, false);
         var service = Start();
         Assert.Contains("Service started.", Hosts.Log());
-        Hosts.Call(service, "OnStop");
+        Stop(service);
         Assert.Contains("Service stopped.", Hosts.Log());
         Hosts.Deliver("alice", "after stop");
         Thread.Sleep(3000);
@@ -61,7 +69,7 @@ public class ServiceTests
             Hosts.Until(() => Hosts.Log().Contains("Error code: 602")); // dovecot delays a failed login
             Assert.Contains("Error code: 602", Hosts.Log());
         }
-        finally { Hosts.Call(service, "OnStop"); }
+        finally { Stop(service); }
     }
 
     [Fact]
@@ -74,7 +82,7 @@ public class ServiceTests
         Hosts.Deliver("alice", "waits");
         var service = Start();
         Thread.Sleep(3000);
-        Hosts.Call(service, "OnStop");
+        Stop(service);
         Assert.Empty(Hosts.Sink());
         Assert.Equal(1, Hosts.InMailbox("alice"));
     }
@@ -94,7 +102,7 @@ public class ServiceTests
         Hosts.WaitSink(3);
         Hosts.Deliver("carol", "second for carol");
         var sink = Hosts.WaitSink(4);
-        Hosts.Call(service, "OnStop");
+        Stop(service);
         Assert.Equal(2, sink.Count(m => m.Contains("X-Rcpt-Args: carol-rcpt@example.com")));
     }
 
@@ -109,7 +117,7 @@ public class ServiceTests
         Hosts.Deliver("alice", "now");
         var service = Start();
         Hosts.Call(service, "OnCustomCommand", 130);
-        Hosts.Call(service, "OnStop");
+        Stop(service);
         Assert.Single(Hosts.Sink());
         Assert.Contains("Manual download started.", Hosts.Log());
     }
@@ -128,7 +136,7 @@ public class ServiceTests
         Hosts.Call(service, "OnCustomCommand", 131);
         Hosts.Call(service, "OnCustomCommand", 130);
         Hosts.Until(() => Hosts.Log().Contains("history is been cleaned"));
-        Hosts.Call(service, "OnStop");
+        Stop(service);
         Assert.Contains("The mail download history is been cleaned.", Hosts.Log());
         Assert.False(File.Exists(Hosts.Settings + "FailureHistory.xml"));
         string history = File.ReadAllText(Hosts.Settings + "MailDownloadHistory.xml");
@@ -154,7 +162,7 @@ public class ServiceTests
         Hosts.Until(() => !reloading());
         Hosts.Deliver("alice", "after reload");
         Hosts.Call(service, "OnCustomCommand", 130);
-        Hosts.Call(service, "OnStop");
+        Stop(service);
         Assert.Single(Hosts.Sink());
     }
 

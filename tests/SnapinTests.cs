@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.ManagementConsole;
@@ -31,13 +32,13 @@ public partial class SnapinTests : IClassFixture<SnapinTests.Service>
         }
     }
 
-    /// <summary>Fresh settings (interval 1 minute, event logging on) and profiles, then the service restarted on them.</summary>
+    /// <summary>The service stopped, so that it neither reads nor writes the settings meanwhile; fresh settings (interval 1 minute, event logging on) and profiles; the service started on them.</summary>
     static void Restart(params string[] profiles)
     {
+        SampleScopeNode.mySC.Stop();
         Hosts.Reset(profiles);
         Hosts.WriteAppSettings(1);
         foreach (string user in profiles) Hosts.AddProfile(user, user == "bob", false);
-        SampleScopeNode.mySC.Stop();
         SampleScopeNode.mySC.Start();
     }
 
@@ -46,33 +47,36 @@ public partial class SnapinTests : IClassFixture<SnapinTests.Service>
     public void StatusPage()
     {
         FormView view = Ui.View("Service status");
-        Hosts.Call(view.Control, "ServiceMonitor");
-        Assert.StartsWith("Running - ", Ui.Field<Label>(view.Control, "LbService").Text);
-        Assert.EndsWith("VELTADOR POP3conneX", Ui.Field<Label>(view.Control, "LbService").Text);
-        Assert.False(view.ScopeNode.ActionsPaneItems.First(a => (string)a.Tag == "StartService").Enabled);
-        Assert.True(view.ScopeNode.ActionsPaneItems.First(a => (string)a.Tag == "StopService").Enabled);
-        TextBox diagnosis = Ui.Field<TextBox>(view.Control, "TxtErrorDetails");
-        Hosts.Until(() => { Hosts.Call(view.Control, "onElapsedTime", null, null); return diagnosis.Text.Length > 0; });
-        Assert.Contains("Unable to locate any Exchange recipient", Ui.Field<TextBox>(view.Control, "TxtErrorDetails").Text);
+        try
+        {
+            Hosts.Call(view.Control, "ServiceMonitor");
+            Assert.StartsWith("Running - ", Ui.Field<Label>(view.Control, "LbService").Text);
+            Assert.EndsWith("VELTADOR POP3conneX", Ui.Field<Label>(view.Control, "LbService").Text);
+            Assert.False(view.ScopeNode.ActionsPaneItems.First(a => (string)a.Tag == "StartService").Enabled);
+            Assert.True(view.ScopeNode.ActionsPaneItems.First(a => (string)a.Tag == "StopService").Enabled);
+            TextBox diagnosis = Ui.Field<TextBox>(view.Control, "TxtErrorDetails");
+            Hosts.Until(() => { Hosts.Call(view.Control, "onElapsedTime", null, null); return diagnosis.Text.Length > 0; });
+            Assert.Contains("Unable to locate any Exchange recipient", Ui.Field<TextBox>(view.Control, "TxtErrorDetails").Text);
+        }
+        // the page's timer outlives the view and reads AppSettings.xml on a pool thread: push its next read past the run
+        finally { view.Control.GetType().GetField("ElapsedUpdateInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view.Control, int.MaxValue); }
     }
 
     // S2: stop, start, download now and clear history act on the running service
     [Fact]
     public void ServiceActions()
     {
-        ScopeNode node = Ui.View("Service status").ScopeNode;
+        ScopeNode node = Ui.Node("Service status");
         Ui.Action(node, "StopService");
         SampleScopeNode.mySC.Refresh();
         Assert.Equal("Stopped", SampleScopeNode.mySC.Status.ToString());
+        Hosts.Reset("alice");
+        Hosts.WriteAppSettings(1);
+        Hosts.AddProfile("alice", false, true);
         Ui.Action(node, "StartService");
         SampleScopeNode.mySC.Refresh();
         Assert.Equal("Running", SampleScopeNode.mySC.Status.ToString());
 
-        Hosts.Reset("alice");
-        Hosts.WriteAppSettings(1);
-        Hosts.AddProfile("alice", false, true);
-        Ui.Action(node, "StopService");
-        Ui.Action(node, "StartService");
         Hosts.Deliver("alice", "download now");
         Ui.Action(node, "DownloadNow");
         Assert.Single(Hosts.WaitSink(1));

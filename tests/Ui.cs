@@ -82,8 +82,14 @@ public static class Ui
     /// <summary>The snap-in's node of that name, and its view created as the console does.</summary>
     public static FormView View(string node)
     {
-        ScopeNode scope = new POP3conneXSnapIn().RootNode.Children.First(n => n.DisplayName == node);
+        ScopeNode scope = Node(node);
         return FormView.Create(scope, scope.ViewDescriptions[0]);
+    }
+
+    /// <summary>The snap-in's node of that name, without its view.</summary>
+    public static ScopeNode Node(string node)
+    {
+        return new POP3conneXSnapIn().RootNode.Children.First(n => n.DisplayName == node);
     }
 
     public static void Action(ScopeNode node, string tag)
