@@ -80,10 +80,17 @@ namespace System.ServiceProcess
             return reply.Split('\t');
         }
 
+        private static int port;
+
+        /// <summary>The port setting, read once: the status page asks every second.</summary>
         internal static int Port()
         {
-            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(ServiceController).Assembly.Location);
-            return Convert.ToInt32(config.AppSettings.Settings["ServiceManagerPort"].Value);
+            if (port == 0)
+            {
+                System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(ServiceController).Assembly.Location);
+                port = Convert.ToInt32(config.AppSettings.Settings["ServiceManagerPort"].Value);
+            }
+            return port;
         }
     }
 }
