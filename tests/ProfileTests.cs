@@ -81,7 +81,7 @@ public partial class SnapinTests
     {
         Restart("alice");
         FormView list = Ui.View("User profiles");
-        Ui.Run(() => Ui.Action(list.ScopeNode, "NewUserProfile"), DialogResult.OK, sheet =>
+        Assert.Empty(Ui.Run(() => Ui.Action(list.ScopeNode, "NewUserProfile"), DialogResult.OK, sheet =>
         {
             UserPropertiesControl_TAB1 general = Ui.Find<UserPropertiesControl_TAB1>(sheet);
             Ui.Field<TextBox>(general, "TxtUserName").Text = "carol";
@@ -92,7 +92,7 @@ public partial class SnapinTests
             Ui.Field<RadioButton>(recipient, "RadioAutoR").Checked = true;
             Ui.Field<CheckBox>(recipient, "CatchAllBox").Checked = true;
             Ui.Click(sheet, "OK");
-        });
+        }));
         var stored = new GetUserSettings("PERMISSION_KEY_PLACEHOLDER");
         Assert.Equal(1, stored.GetHowManyUsers);
         Assert.Equal("carol", stored.Getmailbox_name[1]);
@@ -102,23 +102,27 @@ public partial class SnapinTests
         Assert.Contains("carol", Ui.Field<ListView>(list.Control, "UserListView").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
     }
 
-    // the checks of the profile pages: empty fields, a profile that exists, no routing rule, a rule twice
+    // the checks of the profile pages: empty fields, no recipient, a profile that exists, no routing rule, a rule twice
     [Fact]
     public void ProfileChecks()
     {
         Restart("alice");
         ScopeNode node = Ui.View("User profiles").ScopeNode;
-        Func<string, string, List<string>> newProfile = (user, server) => Ui.Run(() => Ui.Action(node, "NewUserProfile"), DialogResult.OK, sheet =>
+        Func<string, string, string, List<string>> newProfile = (user, server, recipient) => Ui.Run(() => Ui.Action(node, "NewUserProfile"), DialogResult.OK, sheet =>
         {
             UserPropertiesControl_TAB1 general = Ui.Find<UserPropertiesControl_TAB1>(sheet);
             Ui.Field<TextBox>(general, "TxtUserName").Text = user;
             Ui.Field<TextBox>(general, "TxtPassword").Text = "secret";
             Ui.Field<TextBox>(general, "TxtServer").Text = server;
+            Ui.Field<TextBox>(Ui.Find<UserPropertiesControl_TAB2>(sheet), "txtRecipient").Text = recipient;
             Ui.Click(sheet, "OK");
             Ui.Click(sheet, "Cancel");
         });
-        Assert.Equal("Some fields are empty or wrong.", newProfile(string.Empty, "127.0.0.1").Single());
-        Assert.Equal("The user alice combined with the server 127.0.0.1 already exists.", newProfile("alice", "127.0.0.1").Single());
+        Assert.Equal("Some fields are empty or wrong.", newProfile(string.Empty, "127.0.0.1", string.Empty).Single());
+        byte[] before = File.ReadAllBytes(Hosts.Settings + "UserSettings.xml");
+        Assert.Equal("You haven't selected any user recipient.", newProfile("bob", "localhost", string.Empty).Single());
+        Assert.Equal(before, File.ReadAllBytes(Hosts.Settings + "UserSettings.xml"));
+        Assert.Equal("The user alice combined with the server 127.0.0.1 already exists.", newProfile("alice", "127.0.0.1", "alice@example.com").Single());
         Assert.Equal(0, new GetUserSettings("").GetHowManyUsers);
 
         List<string> repeated = null;

@@ -636,6 +636,7 @@ namespace POP3.conneX.Snapin
             this.CMDSendReport.Text = "&Send a report";
             this.CMDSendReport.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
             this.CMDSendReport.UseVisualStyleBackColor = false;
+            this.CMDSendReport.Click += new System.EventHandler(this.CMDSendReport_Click);
             // 
             // CMDCheckForUpdate
             // 

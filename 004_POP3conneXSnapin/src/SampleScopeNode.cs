@@ -124,12 +124,13 @@ namespace POP3.conneX.Snapin
         {
             if (NewUserProfile)
             {
-                // An empty mailbox name as the old key makes the General page append the profile.
+                // An empty mailbox name as the old key makes the General page append the profile, and a null
+                // recipient makes it wait for the Recipient page's checks and handover; both pages are checked.
                 UserPropertyPage_TAB1 general = new UserPropertyPage_TAB1(0, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "110",
-                    false, false, 0, true, false, 0, 0, false, "Inbox", string.Empty, 0, string.Empty, string.Empty, string.Empty);
+                    false, false, 0, true, false, 0, 0, false, "Inbox", null, 0, string.Empty, string.Empty, string.Empty);
                 UserPropertyPage_TAB2 recipient = new UserPropertyPage_TAB2(0, string.Empty, 0, string.Empty, string.Empty, string.Empty);
                 recipient.SettingTAB2Updated += new UserPropertyPage_TAB2.SettingTAB2UpdateHandler(general.UserPropertyPage_TAB2_ButtonApplyClicked);
-                general.Dirty = true;
+                general.Dirty = recipient.Dirty = true;
                 propertyPageCollection.Add(general);
                 propertyPageCollection.Add(recipient);
             }

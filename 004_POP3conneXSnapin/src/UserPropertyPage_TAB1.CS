@@ -175,6 +175,9 @@ namespace POP3.conneX.Snapin
                     return false;
                 }
 
+                // A new profile is appended by the Recipient page's handover, once that page's checks have passed.
+                if (MEMMailboxName == string.Empty && sRecipient == null) return true;
+
                 #region UI code
 
                 var UserSettings = new ExchangeConnectorSettings.SetUserSettings();
