@@ -7,10 +7,10 @@ using Xunit;
 
 public class ConnectorTests
 {
-    static ExchangeConnectorClass Mailbox(string user, bool imap, bool leave, string smtpPort = null, byte mode = 0, string routingRecipient = "", string routingRules = "", string password = null)
+    static ExchangeConnectorClass Mailbox(string user, bool imap, bool leave, string smtpPort = null, byte mode = 0, string routingRecipient = "", string routingRules = "", string password = null, string pop3Port = null)
     {
         return new ExchangeConnectorClass(user + "-rcpt@example.com", smtpPort ?? Hosts.SmtpPort, "127.0.0.1", false, false, user, password ?? user + "-secret",
-            imap ? Hosts.ImapPort : Hosts.Pop3Port, "127.0.0.1", false, false, 0, leave, 0, 0, mode, "", routingRecipient, routingRules, imap, "Inbox", false, "");
+            imap ? Hosts.ImapPort : pop3Port ?? Hosts.Pop3Port, "127.0.0.1", false, false, 0, leave, 0, 0, mode, "", routingRecipient, routingRules, imap, "Inbox", false, "");
     }
 
     // C1: test connection, every authentication mode on POP3 and IMAP4
@@ -32,6 +32,15 @@ public class ConnectorTests
         Assert.Contains("602", info);
         Assert.Equal(-603, new ExchangeConnectorClass("alice", "wrong", Hosts.ImapPort, "127.0.0.1", false, false, 1, true).POP3Connect(true, out info));
         Assert.Equal(-601, new ExchangeConnectorClass("alice", "alice-secret", "1", "127.0.0.1", false, false, 0, false).POP3Connect(true, out info));
+    }
+
+    // C1: APOP hashes only the <timestamp> of a greeting with text after it
+    [Fact]
+    public void ApopGreetingWithTextAfterTimestamp()
+    {
+        string info;
+        int port = Hosts.Pop3Proxy(line => line.StartsWith("+OK Dovecot") ? line + " ready" : line);
+        Assert.Equal(0, new ExchangeConnectorClass("alice", "alice-secret", port.ToString(), "127.0.0.1", false, false, 2, false).POP3Connect(true, out info));
     }
 
     // C2: SMTP test connection against the sink and a closed port
@@ -95,6 +104,31 @@ public class ConnectorTests
         var sink = Hosts.WaitSink(1);
         Assert.Single(sink);
         Assert.Contains("X-Rcpt-Args: sales-team@example.com", sink[0]);
+    }
+
+    // C3: catch-all reads To, Cc and Bcc even when one is the last header; the directory finds no one here
+    [Fact]
+    public void CatchAllWithRecipientHeaderLast()
+    {
+        Hosts.Reset("alice");
+        Hosts.Deliver("alice", "last\r\nCc: team@example.com");
+        string info;
+        Assert.Equal(0, Mailbox("alice", false, false, null, 2).ExchangeConnector(out info));
+        Assert.Equal(1, Hosts.InMailbox("alice"));
+    }
+
+    [Fact]
+    public void Pop3ConnectionLostMidMessageEndsRun()
+    {
+        Hosts.Reset("alice");
+        Hosts.Deliver("alice", "cut");
+        string info = null;
+        int port = Hosts.Pop3Proxy(line => line.StartsWith("Hello ") ? null : line);
+        var run = System.Threading.Tasks.Task.Run(() => Mailbox("alice", false, false, pop3Port: port.ToString()).ExchangeConnector(out info));
+        Assert.True(run.Wait(20000));
+        Assert.Equal(-604, run.Result);
+        Assert.Empty(Hosts.WaitSink(1, 2));
+        Assert.Equal(1, Hosts.InMailbox("alice"));
     }
 
     [Fact]

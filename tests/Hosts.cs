@@ -135,4 +135,25 @@ public static class Hosts
         }) { IsBackground = true }.Start();
         return ((IPEndPoint)l.LocalEndpoint).Port;
     }
+
+    /// <summary>A one-shot peer before the POP3 host that hands on each server line as edit returns it; null drops the connection.</summary>
+    public static int Pop3Proxy(Func<string, string> edit)
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        new Thread(() =>
+        {
+            using (TcpClient c = l.AcceptTcpClient())
+            using (TcpClient d = new TcpClient("127.0.0.1", Convert.ToInt32(Pop3Port)))
+            {
+                Stream s = c.GetStream();
+                new Thread(() => { try { s.CopyTo(d.GetStream()); } catch { } }) { IsBackground = true }.Start();
+                StreamReader r = new StreamReader(d.GetStream(), Encoding.GetEncoding("iso-8859-1"));
+                string line;
+                try { while ((line = r.ReadLine()) != null && (line = edit(line)) != null) { byte[] b = Encoding.GetEncoding("iso-8859-1").GetBytes(line + "\r\n"); s.Write(b, 0, b.Length); } } catch { }
+            }
+            l.Stop();
+        }) { IsBackground = true }.Start();
+        return ((IPEndPoint)l.LocalEndpoint).Port;
+    }
 }

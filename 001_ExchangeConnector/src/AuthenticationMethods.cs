@@ -18,9 +18,8 @@ namespace ExchangeConnector
                 int PosIni = APOPStr.IndexOf("<");
                 int PosFin = APOPStr.IndexOf(">");
 
-                // The timestamp runs from '<' to the end of the greeting, not to '>', so any text
-                // after '>' is hashed too.
-                string timestamp = APOPStr.Substring(PosIni, APOPStr.Length - PosIni);
+                // The timestamp runs from '<' to the first '>'.
+                string timestamp = APOPStr.Substring(PosIni, PosFin - PosIni + 1);
 
                 return MD5GenerateHash(timestamp + Pass);
             }
@@ -78,10 +77,10 @@ namespace ExchangeConnector
             AuthenticationGSSAPI = false;
             AuthenticationCRAM_MD5 = false;
             AuthenticationKERBEROS_V4 = false;
-            // The presence test ignores case, but the mechanism tests that follow are
-            // case-sensitive, so "auth=plain" returns true with no flags set.
+            // Capability names are compared without regard to case.
             if (CAPAStr.ToUpper().Contains("AUTH=") == true)
             {
+                CAPAStr = CAPAStr.ToUpper();
                 if (CAPAStr.Contains("AUTH=PLAIN") == true)
                     AuthenticationPLAIN = true;
                 if (CAPAStr.Contains("AUTH=DIGEST-MD5") == true)

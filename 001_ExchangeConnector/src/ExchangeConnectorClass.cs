@@ -324,6 +324,7 @@ namespace ExchangeConnector
 					if (SilenteNotify == false && ModeTest == false) EventReg.EventNotify(StrMessageInfo, ErrorCode);
 					if (SendServiceMail == true) SendMail.MSendServiceMail(StrMessageInfo, ServiceMailTO, SMTPAddr, string.Empty, string.Empty);
 					StrErrorInfo = "Error code: " + ErrorCode + ". Description: " + StrMessageInfo;
+					POP3Client.Close();
 					return ErrorCode * -1; 
 				}
 
@@ -338,6 +339,7 @@ namespace ExchangeConnector
 					if (SilenteNotify == false && ModeTest == false) EventReg.EventNotify(StrMessageInfo, ErrorCode);
 					if (SendServiceMail == true) SendMail.MSendServiceMail(StrMessageInfo, ServiceMailTO, SMTPAddr, string.Empty, string.Empty);
 					StrErrorInfo = "Error code: " + ErrorCode + ". Description: " + StrMessageInfo;
+					POP3Client.Close();
 					return ErrorCode * -1;
 				}
 			}
@@ -361,6 +363,7 @@ namespace ExchangeConnector
 				if (SilenteNotify == false && ModeTest == false) EventReg.EventNotify(StrMessageInfo, ErrorCode);
 				if (SendServiceMail == true) SendMail.MSendServiceMail(StrMessageInfo, ServiceMailTO, SMTPAddr, string.Empty, string.Empty);
 				StrErrorInfo = "Error code: " + ErrorCode + ". Description: " + StrMessageInfo;
+				POP3Client.Close();
 				return ErrorCode * -1; 
 			}
 
@@ -1230,7 +1233,7 @@ namespace ExchangeConnector
 										try{
 										WriteBuffer = SMTPenc.GetBytes("QUIT\r\n");
 										SMTPStream.Write(WriteBuffer, 0 ,WriteBuffer.Length);
- 										SMTPClient.Close();} catch {}
+ 										SMTPClient.Close();} catch {SMTPClient.Close();}
 										SMTPStream = null;
 										SMTPstrReader = null;
 										SMTPenc = null;
@@ -1267,6 +1270,21 @@ namespace ExchangeConnector
 										catch 
 										{
 											if(ImapMode == true) ForceRead_End = true;
+											else POP3ServerResponse = null;
+										}
+										if(ImapMode == false && POP3ServerResponse == null)
+										{
+											POP3Client.Close();
+											if(POP3DWNLDFlag == true) SMTPClient.Close();
+											SMTPStream = null;
+											SMTPstrReader = null;
+											SMTPenc = null;
+											string StrMessageInfo = "Process of downloading their messages with the server "+ POP3Addr + ":" + POP3Port + " terminated with one or more errors.\r\nUser: " + POP3User + ".";
+											int ErrorCode = 604;
+											if (SilenteNotify == false) EventReg.EventNotify(StrMessageInfo, ErrorCode);
+											if (SendServiceMail == true) SendMail.MSendServiceMail(StrMessageInfo, ServiceMailTO, SMTPAddr, string.Empty, string.Empty);
+											StrErrorInfo = "Error code: " + ErrorCode + ". Description: " + StrMessageInfo;
+											return ErrorCode * -1; 
 										}
 									}
 									
@@ -1431,6 +1449,7 @@ namespace ExchangeConnector
 					POP3WriteBuffer = POP3enc.GetBytes("QUIT\r\n");
 					POP3Stream.Write(POP3WriteBuffer, 0, POP3WriteBuffer.Length);
 				}
+				POP3Client.Close();
 			}
 			else return HowManyMessage;
 			return RetCode;
@@ -1806,7 +1825,8 @@ namespace ExchangeConnector
 			{
 				int sPoint = sHeader.IndexOf(StrCCTO, 0);
 				int ePoint = sHeader.IndexOf(":", sPoint + Point);
-				sHeader = sHeader.Substring(sPoint + Point + 1, ePoint - sPoint);
+				if(ePoint < 0) ePoint = sHeader.Length;
+				sHeader = sHeader.Substring(sPoint + Point + 1, ePoint - sPoint - Point - 1);
 				sHeader = sHeader.Replace("\r\n", " ");
 				if(sHeader.Contains('<') == true && sHeader.Contains('>') == true)
 				{
@@ -1886,7 +1906,7 @@ namespace ExchangeConnector
 			string hostName = Dns.GetHostName();
 			string fqdn = "";
 			if (!hostName.Contains(domainName))
-				fqdn = domainName;
+				fqdn = hostName + "." + domainName;
 			else
 				fqdn = hostName;
 			return fqdn;

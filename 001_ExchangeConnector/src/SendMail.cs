@@ -53,6 +53,11 @@ namespace ExchangeConnector
                 {
                     return false;
                 }
+                finally
+                {
+                    message.Dispose();
+                    client.Dispose();
+                }
             }
         }
     }

@@ -17,8 +17,7 @@ namespace ExchangeConnector
 
             try
             {
-                // A missing key or value causes a NullReferenceException here, and the keys are
-                // then left without Close.
+                // A missing key or value causes a NullReferenceException here.
                 Value = RegistryKeyOpened.GetValue(KeyName).ToString();
 
                 RegistryKeyOpened.Close();
@@ -27,6 +26,7 @@ namespace ExchangeConnector
             catch (NullReferenceException)
             {
                 //Nothing to do... value null
+                if (RegistryKeyOpened != null) RegistryKeyOpened.Close();
             }
             catch (Exception ex)
             {
