@@ -111,8 +111,11 @@ public class SettingsTests
     {
         Hosts.Reset();
         new GetConfiguration();
+        var read = new GetUserSettings(Key);
         File.WriteAllText(Hosts.Settings + "UserSettings.xml", "<usersettings><mailboxes>");
         Assert.True(new GetUserSettings(Key).GetExeptionDetectFlag);
+        read.ReadUserSettings(0); // one row, as the profile pages read it
+        Assert.True(read.GetExeptionDetectFlag);
     }
 
     // L4: download history and failure history
@@ -125,6 +128,7 @@ public class SettingsTests
         string old = DateTime.Now.AddDays(-10).ToString(), now = DateTime.Now.ToString();
         Assert.True(history.WriteHistory("alice", "pop.example.com", new ArrayList { "id1", "id2" }, new ArrayList { old, now }));
         Assert.True(history.WriteHistory("gone", "pop.example.com", new ArrayList { "id9" }, new ArrayList { now }));
+        Assert.True(history.WriteHistory("malice", "pop.example.com", new ArrayList { "id7" }, new ArrayList { now }));
         ArrayList ids = new ArrayList(), times = new ArrayList();
         Assert.True(history.ReadIDHistory("alice", "pop.example.com", ref ids, ref times));
         Assert.Equal(new[] { "id1", "id2" }, ids.Cast<string>());

@@ -87,7 +87,7 @@ namespace ExchangeConnectorSettings {
                 // iterates trough the nodes            
                 foreach (XmlNode nodo in list) {
                     // if the node has the same value as the criteria the id and datetime is added to the list
-                    if (nodo.Attributes["user"].Value.Contains(mailbox_name + ":" + serverName)) {
+                    if (nodo.Attributes["user"].Value == mailbox_name + ":" + serverName) {
                         OutID.Add(nodo.Attributes["id"].Value);
                         OutDateTime.Add(nodo.Attributes["datetime"].Value);
                     }

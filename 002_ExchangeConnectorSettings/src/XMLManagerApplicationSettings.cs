@@ -90,8 +90,6 @@ namespace ExchangeConnectorSettings {
                 RetFnc = 2;
             } catch (XmlException) {
                 RetFnc = 3;
-            } finally {
-                RetFnc = 4;
             }
 
             return RetStr;
