@@ -40,6 +40,25 @@ public class ServiceTests
         Assert.Empty(Hosts.Sink());
     }
 
+    // V1: under Debian's service runner, a stop ends the service's process
+    [Fact]
+    public void StopEndsServiceProcess()
+    {
+        Hosts.Reset();
+        Hosts.WriteAppSettings(1);
+        string dir = Path.GetDirectoryName(typeof(sharpService.sharpService).Assembly.Location), lockFile = Path.GetTempFileName();
+        File.Delete(lockFile);
+        Process.Start("mono-service", "-l:" + lockFile + " -d:" + dir + " sharpService.exe").WaitForExit();
+        Hosts.Until(() => Hosts.Log().Contains("Service started."));
+        Thread.Sleep(1000); // the watcher threads start after that line
+        string pid = File.ReadAllText(lockFile).Trim();
+        Process.Start("kill", pid).WaitForExit();
+        Hosts.Until(() => !Directory.Exists("/proc/" + pid));
+        bool exited = !Directory.Exists("/proc/" + pid);
+        if (!exited) Process.Start("kill", "-9 " + pid).WaitForExit();
+        Assert.True(exited);
+    }
+
     // V2: scheduled download of every enabled mailbox; leave-on-server keeps mail and writes history
     [Fact]
     public void ScheduledDownload()
@@ -166,21 +185,38 @@ public class ServiceTests
         Assert.Single(Hosts.Sink());
     }
 
+    // a reload to fewer profiles leaves no worker a cell of the old layout
+    [Fact]
+    public void ReloadToFewerProfiles()
+    {
+        Hosts.Reset("alice", "bob", "carol");
+        Hosts.WriteAppSettings(1, 2);
+        foreach (string user in new[] { "alice", "bob", "carol", "dave" }) Hosts.AddProfile(user, false, false);
+        var service = Start();
+        try
+        {
+            new SetUserSettings().DeleteUserSettings("dave", "127.0.0.1");
+            Hosts.Call(service, "OnCustomCommand", 129);
+            Hosts.Until(() => !(bool)typeof(sharpService.sharpService).GetField("UpdateConfigurationRequired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+            foreach (string user in new[] { "alice", "bob", "carol" }) Hosts.Deliver(user, "after reload");
+            Hosts.Call(service, "OnCustomCommand", 130);
+            Assert.Equal(3, Hosts.WaitSink(3).Count);
+        }
+        finally { Stop(service); }
+    }
+
     [Fact]
     public void CorruptSettingsAreReported()
     {
-        // OnStart stops the service itself (ServiceBase.Stop runs OnStop, which throws when no worker was started yet)
-        System.Action startAndStop = () =>
-        {
-            try { Hosts.Call(Start(), "OnStop"); }
-            catch (System.Reflection.TargetInvocationException) { }
-        };
+        // OnStart stops the service itself (ServiceBase.Stop runs OnStop) and starts nothing
+        System.Action startAndStop = () => Hosts.Call(Start(), "OnStop");
         Hosts.Reset();
         Hosts.WriteAppSettings(1);
         File.WriteAllText(Hosts.Settings + "UserSettings.xml", "<usersettings><mailboxes>");
         startAndStop();
         Hosts.Until(() => Hosts.Log().Contains("Error code: 803"));
         Assert.Contains("Error code: 803", Hosts.Log());
+        Assert.DoesNotContain("Service started.", Hosts.Log());
 
         File.WriteAllText(Hosts.Settings + "AppSettings.xml", "<AppSettings><connection>");
         DateTime before = DateTime.Now.AddSeconds(-1);

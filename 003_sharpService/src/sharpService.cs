@@ -127,6 +127,7 @@ namespace sharpService
 				ExchangeConnector.EventReg.EventNotify(strMessage, 804);
 				LoggerManager("Time: " + System.DateTime.Now + "\r\n" + "Error code: 804" + "\r\n" + "Details:\r\n" + strMessage + "\r\n");
 				Stop();
+				return;
 			}
 						
 			if (UserSettingsObject.GetExeptionDetectFlag)
@@ -135,6 +136,7 @@ namespace sharpService
 				ExchangeConnector.EventReg.EventNotify(strMessage, 803);
 				LoggerManager("Time: " + System.DateTime.Now + "\r\n" + "Error code: 803" + "\r\n" + "Details:\r\n" + strMessage + "\r\n");
 				Stop();
+				return;
 			}
 									
 			/*****************************************
@@ -143,12 +145,15 @@ namespace sharpService
 			LoggerManager("Time : " + System.DateTime.Now + ". Service started." + "\r\n");
 			// Thread watch the global configuration variables
 			Thread obj1 = new Thread(new ThreadStart(ThreadConfigMethod));
+			obj1.IsBackground = true;
 			obj1.Start();
 			//Thread watch lapsed time when wait for mail download from POP3 server
 			Thread obj2 = new Thread(new ThreadStart(ThreadTimeOutMethod));										
+			obj2.IsBackground = true;
 			obj2.Start();
 			//Thread watch the clear history download requested
 			Thread obj3 = new Thread(new ThreadStart(ThreadClearHistoryMethod));
+			obj3.IsBackground = true;
 			obj3.Start();
 						
 			// Define the weekday-hours for activate the mail downloading process	
@@ -222,7 +227,8 @@ namespace sharpService
 			LoggerManager("Time : " + System.DateTime.Now + ". Service stopped." + "\r\n");
 			AutoLog = true;
 			
-			for (int i = 0; i < threads.Length; i++)
+			// No worker exists when OnStart stopped the service on a corrupt settings file.
+			for (int i = 0; threads != null && i < threads.Length; i++)
 			{
 				if (threads[i].IsAlive)
 					threads[i].Abort();
@@ -299,6 +305,8 @@ namespace sharpService
 			// threads: row 0 = 0,1; row 1 = 2,3; row 2 = 4. Thread 1's cell in row 2 stays 0, and
 			// HowMAnyX = 2.
 			int t = 0;
+			// The rows of the previous layout are emptied first, so no cell of it is left over.
+			Array.Clear(dThread, 0, Math.Min(HowMAnyX + 1, dThread.GetLength(0)) * dThread.GetLength(1));
 			for(int i = 0; i <= dThread.GetLength(0); i++)
 			{
 				for(int j = 0; j <= (nThreads - 1); j++)
