@@ -35,6 +35,7 @@ public partial class SnapinTests
         Assert.Equal(7, stored.Getinterval);
         Assert.Equal(Hosts.SmtpPort, stored.GetsmtpPort);
         Assert.True(stored.GetSMTPDeleteUnableMessage && stored.GetEnableEventLog);
+        Assert.Null(typeof(OptionPropertyPage_TAB1.FactoryReset).GetField("FReset", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)); // the closed sheet hears no reset
 
         Thread.Sleep(1500);
         Hosts.Deliver("alice", "after the options");

@@ -19,11 +19,11 @@ public partial class SnapinTests
         return Ui.Run(() => view.SelectionData.ShowPropertySheet("Properties"), reply, answer);
     }
 
-    /// <summary>Adds a rule in the routing rules dialog; a repeated rule reopens the rule dialog, which is cancelled.</summary>
-    static List<string> AddRule(Form rules, string recipient, string rule)
+    /// <summary>Adds (or edits) a rule in the routing rules dialog; a repeated rule reopens the rule dialog, which is cancelled.</summary>
+    static List<string> AddRule(Form rules, string recipient, string rule, string button = "Add...")
     {
         int opened = 0;
-        return Ui.Run(() => Ui.Click(rules, "Add..."), DialogResult.OK, one =>
+        return Ui.Run(() => Ui.Click(rules, button), DialogResult.OK, one =>
         {
             if (opened++ > 0) { Ui.Click(one, "Cancel"); return; }
             TextBox[] fields = Ui.All<TextBox>(one).ToArray();
@@ -54,7 +54,9 @@ public partial class SnapinTests
             Ui.Field<RadioButton>(recipient, "RadioAutoR").Checked = true;
             Ui.Run(() => Ui.Click(recipient, "Routing roules..."), DialogResult.OK, rules =>
             {
-                AddRule(rules, "sales-team@example.com", "sales@example.com");
+                AddRule(rules, "old-team@example.com", "old@example.com");
+                Ui.Field<ListView>(rules, "listView1").Items[0].Selected = true;
+                AddRule(rules, "sales-team@example.com", "sales@example.com", "Edit...");
                 Ui.Click(rules, "OK");
             });
             Ui.Click(sheet, "OK");
@@ -68,6 +70,15 @@ public partial class SnapinTests
         Assert.Equal(1, stored.GetAutoDetectRecipient[0]);
         Assert.Equal("sales-team@example.com", stored.GetRoutingRecipient[0]);
         Assert.Equal("sales@example.com", stored.GetRoutingRules[0]);
+        ProfileSheet(sheet => // reopened and applied, custom headers stay off
+        {
+            UserPropertiesControl_TAB2 recipient = Ui.Find<UserPropertiesControl_TAB2>(sheet);
+            Ui.Field<RadioButton>(recipient, "RadioAutoR").Checked = true;
+            Ui.Field<CheckBox>(recipient, "CatchAllBox").Checked = true;
+            Ui.Field<CheckBox>(recipient, "CatchAllBox").Checked = false;
+            Ui.Click(sheet, "OK");
+        });
+        Assert.Equal("", new GetUserSettings("PERMISSION_KEY_PLACEHOLDER").GetCustomHeadersList[0]);
 
         Thread.Sleep(1500);
         Hosts.Deliver("alice", "routed", "sales@example.com");

@@ -150,8 +150,15 @@ public partial class SnapinTests : IClassFixture<SnapinTests.Service>
         });
         Assert.Contains("a new entry", File.ReadAllText(copy));
 
+        Ui.Run(() => Ui.Action(view.ScopeNode, "DeleteLogger"), DialogResult.Yes); // a copy asked for, its save dialog closed
+        Assert.True(File.Exists(Hosts.Settings + "EventLog.log"));
         Ui.Run(() => Ui.Action(view.ScopeNode, "DeleteLogger"), DialogResult.No);
         Assert.False(File.Exists(Hosts.Settings + "EventLog.log"));
+        Assert.Equal("No errors or warnings detected.", text.Text);
+
+        view.Control.Dispose(); // the view closed: the node's Reload reaches it no more
+        File.WriteAllText(Hosts.Settings + "EventLog.log", "after close\r\n");
+        Ui.Action(view.ScopeNode, "ReloadLogger");
         Assert.Equal("No errors or warnings detected.", text.Text);
     }
 }

@@ -177,8 +177,8 @@ namespace POP3.conneX.Snapin
             try
             {
                 DirectoryEntry rootdse = new DirectoryEntry("LDAP://rootDSE");
-                string rootpath = rootdse.Properties["defaultNamingContext"].Value.ToString();
-                string OrgPath = "CN=Microsoft Exchange,CN=Services,CN=Configuration," + rootpath;
+                string rootpath = rootdse.Properties["configurationNamingContext"].Value.ToString();
+                string OrgPath = "CN=Microsoft Exchange,CN=Services," + rootpath;
                 string OrgName = string.Empty;
                 DirectoryEntry container = new DirectoryEntry("LDAP://" + OrgPath);
 

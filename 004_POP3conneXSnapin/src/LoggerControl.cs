@@ -33,7 +33,7 @@ namespace POP3.conneX.Snapin
         /// <summary>
         /// Copies the log only when the file is non-empty and logging is enabled.
         /// </summary>
-        public void ExportLogger()
+        public bool ExportLogger()
         {
             long FileSize = 0;
             System.IO.FileInfo FileLog = new System.IO.FileInfo(PathFile);
@@ -54,12 +54,14 @@ namespace POP3.conneX.Snapin
                     // Overwrite is allowed because the save dialog has already asked about an
                     // existing file.
                     FileLog.CopyTo(saveFileDialog1.FileName, true);
+                    return true;
                 }
             }
             else
             {
                 MessageBox.Show("Event Logging Service unavailable.", "VELTADOR POP3conneX", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
+            return false;
         }
         public void RefreshLogger()
         {
@@ -136,8 +138,9 @@ namespace POP3.conneX.Snapin
                 /*-----------------------------------------------------------*/
                 if (dr == DialogResult.Yes)
                 {
-                    // Exporting runs first so the copy is taken before the file is removed.
-                    ExportLogger();
+                    // Exporting runs first so the copy is taken before the file is removed; a
+                    // cancelled save keeps the file.
+                    if (!ExportLogger()) return;
                 }
                 /*-----------------------------------------------------------*/
                 if (dr == DialogResult.Yes || dr == DialogResult.No)
@@ -209,6 +212,7 @@ namespace POP3.conneX.Snapin
             timer.Enabled = true;
             timer.Elapsed += new System.Timers.ElapsedEventHandler(onElapsedTime);
             timer.Start();
+            this.Disposed += delegate { timer.Dispose(); };
 
             GetConfiguration ConfigParam = new GetConfiguration();
             // Loads the enable flag that RefreshLogger, ExportLogger and DeleteLogger check.

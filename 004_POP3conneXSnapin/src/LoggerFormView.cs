@@ -22,11 +22,17 @@ namespace POP3.conneX.Snapin
             // Loads the log once at start-up, before any of the node's refresh, export or clear
             // events arrive.
             Refresh();
-            // These events are static, so after subscribing they hold a reference to this view and
-            // trigger its handlers.
+            // These events are static, so the handlers are removed when the view's control is
+            // disposed.
             SampleScopeNode.ExportLoggerEv.ExportLoggerEvent += new EventHandler(Logger_Export);
             SampleScopeNode.ReloadLoggerEv.ReloadLoggerEvent += new EventHandler(Logger_Update);
             SampleScopeNode.DeleteLoggerEv.DeleteLoggerEvent += new EventHandler(Logger_Delete);
+            loggerControl.Disposed += delegate
+            {
+                SampleScopeNode.ExportLoggerEv.ExportLoggerEvent -= new EventHandler(Logger_Export);
+                SampleScopeNode.ReloadLoggerEv.ReloadLoggerEvent -= new EventHandler(Logger_Update);
+                SampleScopeNode.DeleteLoggerEv.DeleteLoggerEvent -= new EventHandler(Logger_Delete);
+            };
 
         }
 

@@ -25,6 +25,10 @@ namespace POP3.conneX.Snapin
              {
                  // Discard PingExceptions and return false;
              }
+             finally
+             {
+                 pinger.Dispose();
+             }
 
              return pingable;
          }

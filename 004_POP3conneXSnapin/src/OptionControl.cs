@@ -68,15 +68,18 @@ namespace POP3.conneX.Snapin
 			System.Timers.Timer myTimer;
 			myTimer = new System.Timers.Timer();
 			myTimer.Interval=500;
+			myTimer.SynchronizingObject = this;
 			myTimer.Enabled=true;
 			myTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.onElapsedTime );
 			myTimer.Start();
 			System.Timers.Timer myTimerSRC;
 			myTimerSRC = new System.Timers.Timer();
 			myTimerSRC.Interval=1000;
+			myTimerSRC.SynchronizingObject = this;
 			myTimerSRC.Enabled=true;
 			myTimerSRC.Elapsed += new System.Timers.ElapsedEventHandler(this.onElapsedSRCTime);
 			myTimerSRC.Start();
+			this.Disposed += delegate { myTimer.Dispose(); myTimerSRC.Dispose(); };
 			GetServiceStartUp();
 		}
 		public static class ServiceStatusEvent

@@ -32,8 +32,7 @@ namespace POP3.conneX.Snapin
         protected override void OnInitialize()
         {
             base.OnInitialize();
-            // The handler is on a static event and is never removed, so each time this page is
-            // initialized another subscriber stays attached for the process lifetime.
+            // The handler is on a static event; OnDestroy removes it.
             FactoryReset.FReset += new EventHandler(FactoryReset_FReset);
         }
 
@@ -104,6 +103,7 @@ namespace POP3.conneX.Snapin
 
         protected override void OnDestroy()
         {
+            FactoryReset.FReset -= new EventHandler(FactoryReset_FReset);
         }
 
         /// <summary>

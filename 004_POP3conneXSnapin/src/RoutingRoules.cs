@@ -65,9 +65,9 @@ namespace POP3.conneX.Snapin
             // If either string is null, there are no saved rules and the table starts empty.
             if (sRoutingRecipients != null && sRoutingRules != null)
             {
-                // The strings are split only when both contain '§'. Otherwise each whole string is
-                // one entry, e.g. "a@x" and "r1" give a single row.
-                if (sRoutingRecipients.Contains('§') && sRoutingRules.Contains('§'))
+                // The strings are split when either contains '§'. Otherwise each whole string is
+                // one entry, e.g. "a@x" and "r1" give a single row, and two empty strings none.
+                if (sRoutingRecipients.Contains('§') || sRoutingRules.Contains('§'))
                 {
                     ALRoutingRecipients.AddRange(SplitParameters(sRoutingRecipients));
                     ALRoutingRules.AddRange(SplitParameters(sRoutingRules));
@@ -81,7 +81,7 @@ namespace POP3.conneX.Snapin
                         this.Close();
                     }
                 }
-                else
+                else if (sRoutingRecipients != string.Empty)
                 {
                     ALRoutingRecipients.Add(sRoutingRecipients);
                     ALRoutingRules.Add(sRoutingRules);
@@ -232,7 +232,7 @@ namespace POP3.conneX.Snapin
                             // A duplicate is the same recipient plus rule on another row. The
                             // edited row itself (i != p) is excluded, so saving unchanged values
                             // is accepted.
-                            if (ALRoutingRecipients[i].ToString() + ALRoutingRules[i].ToString() == sRoutingRecipient + sRoutingRule && i != p)
+                            if (ALRoutingRecipients[i].ToString() == sRoutingRecipient && ALRoutingRules[i].ToString() == sRoutingRule && i != p)
                             {
                                 ValTemp = true;
                             }
@@ -277,7 +277,7 @@ namespace POP3.conneX.Snapin
                 for (int i = 0; i < ALRoutingRules.Count; i++)
                 {
                     // Same duplicate test as in EditUser, but checked against every row.
-                    if (ALRoutingRecipients[i].ToString() + ALRoutingRules[i].ToString() == sRoutingRecipient + sRoutingRule)
+                    if (ALRoutingRecipients[i].ToString() == sRoutingRecipient && ALRoutingRules[i].ToString() == sRoutingRule)
                     {
                         ValTemp = true;
                     }

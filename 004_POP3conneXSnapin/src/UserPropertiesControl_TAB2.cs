@@ -285,8 +285,9 @@ namespace POP3.conneX.Snapin {
                 CustomHeaders = true;
             }
             else {
-                // Setting the text raises TextChanged while the box is still enabled, so this
-                // default list is also copied into sCustomHeaderList.
+                // The box is disabled first, so TextChanged does not copy this default list into
+                // sCustomHeaderList.
+                TxtCustoHeaderList.Enabled = false;
                 TxtCustoHeaderList.Text = "Delivered-To, Envelope-To, X-Original-To";
             }
 
@@ -319,6 +320,7 @@ namespace POP3.conneX.Snapin {
             RTr1.RoulesUpdated += new RoutingRoules.RoulesUpdateHandler(RoutingRoules_ButtonClicked);
             RTr1.Activate();
             RTr1.ShowDialog();
+            RTr1.Dispose();
 
         }
 
