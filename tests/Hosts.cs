@@ -148,9 +148,10 @@ public static class Hosts
             {
                 Stream s = c.GetStream();
                 new Thread(() => { try { s.CopyTo(d.GetStream()); } catch { } }) { IsBackground = true }.Start();
-                StreamReader r = new StreamReader(d.GetStream(), Encoding.GetEncoding("iso-8859-1"));
+                Encoding latin = Encoding.GetEncoding("iso-8859-1");
+                StreamReader r = new StreamReader(d.GetStream(), latin);
                 string line;
-                try { while ((line = r.ReadLine()) != null && (line = edit(line)) != null) { byte[] b = Encoding.GetEncoding("iso-8859-1").GetBytes(line + "\r\n"); s.Write(b, 0, b.Length); } } catch { }
+                try { while ((line = r.ReadLine()) != null && (line = edit(line)) != null) { byte[] b = latin.GetBytes(line + "\r\n"); s.Write(b, 0, b.Length); } } catch { }
             }
             l.Stop();
         }) { IsBackground = true }.Start();

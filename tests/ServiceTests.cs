@@ -24,6 +24,12 @@ public class ServiceTests
             worker.Join(20000);
     }
 
+    /// <summary>True while a reload asked for by 128 or 129 is still pending.</summary>
+    static bool Reloading()
+    {
+        return (bool)typeof(sharpService.sharpService).GetField("UpdateConfigurationRequired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+    }
+
     // V1: start and stop; after OnStop no worker downloads any more
     [Fact]
     public void StartAndStop()
@@ -172,13 +178,12 @@ public class ServiceTests
         new GetConfiguration();
         new SetConfiguration().WriteConfiguration(0, 5, 1, "127.0.0.1", "1", false, false, false, "", true);
         var service = Start();
-        Func<bool> reloading = () => (bool)typeof(sharpService.sharpService).GetField("UpdateConfigurationRequired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         Hosts.AddProfile("alice", false, false);
         Hosts.Call(service, "OnCustomCommand", 129);
-        Hosts.Until(() => !reloading());
+        Hosts.Until(() => !Reloading());
         Hosts.WriteAppSettings(1);
         Hosts.Call(service, "OnCustomCommand", 128);
-        Hosts.Until(() => !reloading());
+        Hosts.Until(() => !Reloading());
         Hosts.Deliver("alice", "after reload");
         Hosts.Call(service, "OnCustomCommand", 130);
         Stop(service);
@@ -197,7 +202,7 @@ public class ServiceTests
         {
             new SetUserSettings().DeleteUserSettings("dave", "127.0.0.1");
             Hosts.Call(service, "OnCustomCommand", 129);
-            Hosts.Until(() => !(bool)typeof(sharpService.sharpService).GetField("UpdateConfigurationRequired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+            Hosts.Until(() => !Reloading());
             foreach (string user in new[] { "alice", "bob", "carol" }) Hosts.Deliver(user, "after reload");
             Hosts.Call(service, "OnCustomCommand", 130);
             Assert.Equal(3, Hosts.WaitSink(3).Count);
