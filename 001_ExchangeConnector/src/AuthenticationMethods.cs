@@ -144,13 +144,12 @@ namespace ExchangeConnector
             byte[] output = System.Text.Encoding.UTF8.GetBytes(input);
             output = md5.ComputeHash(output);
             StringBuilder sb = new StringBuilder();
-            foreach (byte Byte in output)
+            foreach (byte b in output)
             {
                 // Lower-case hex, two digits per byte, gives 32 characters for the 16-byte MD5.
-                sb.Append(Byte.ToString("x2").ToLower());
+                sb.Append(b.ToString("x2"));
             }
-            string hash = sb.ToString();
-            return hash;
+            return sb.ToString();
         }
         //=====================================================================================================
         //Extract the Base64 challenge code from the server's response (the second space-separated token)

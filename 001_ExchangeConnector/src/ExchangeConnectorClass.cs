@@ -375,10 +375,9 @@ namespace ExchangeConnector
 		{
 			StrErrorInfo = string.Empty;
 // Perform the negotiations between SMTP and IMAP4		
-			string POP3Response = POP3ServerResponse;
 			bool user = true;
-			bool cramauth = false, plainauth = false, loginauth = false, googleauth = false;
-			bool deprecatesauth = false;
+			bool cramauth = false, plainauth = false, digestmd5auth = false, gssapiauth = false;
+			bool kerberosauth = false;
 
 			int iRetCode = -602;
 			string Response = string.Empty;
@@ -460,20 +459,20 @@ namespace ExchangeConnector
 
 							case 5:
 							{
-								AuthMod = loginauth;
+								AuthMod = digestmd5auth;
 								MString = "Client: LOGOUT\r\n";
 								break;
 							}
 
 							case 6:
 							{
-								AuthMod = googleauth;
+								AuthMod = gssapiauth;
 								MString = "Client: LOGOUT\r\n";
 								break;
 							}
 							case 7:
 							{
-								AuthMod = deprecatesauth;
+								AuthMod = kerberosauth;
 								MString = "Client: LOGOUT\r\n";
 								break;
 							}
@@ -545,7 +544,7 @@ namespace ExchangeConnector
 				{
 					if(i == 0)
 					{
-						AM.IMAP4GetCapabilityList(Response, out plainauth, out loginauth, out googleauth, out cramauth, out deprecatesauth);
+						AM.IMAP4GetCapabilityList(Response, out plainauth, out digestmd5auth, out gssapiauth, out cramauth, out kerberosauth);
 					}
 					else if(i == 2)
 					{
@@ -586,14 +585,12 @@ namespace ExchangeConnector
 			AM = null;
 			if(Response.ToUpper().Contains(" EXISTS") == true)
 			{
-				string[] data = new string[100];
 				string[] sep = new string[] { "\r\n" };
-				data = Response.Split(sep, StringSplitOptions.None);
+				string[] data = Response.Split(sep, StringSplitOptions.None);
 				for(int i=0;i<data.Count();i++)
 				{
 					if(data[i].ToUpper().Contains(" EXISTS")== true)
 					{
-						int cnt = data[i].IndexOf(" EXISTS");
 						try	{iRetCode = System.Convert.ToInt32(data[i].Substring(2, data[i].Length - (2 + 7)));}
 						catch	{iRetCode = 0;}
 						break;
@@ -615,23 +612,23 @@ namespace ExchangeConnector
 // Perform the negotiations between SMTP and POP3		
 			string POP3Response = POP3ServerResponse;
 			bool user = true;
-			bool cramauth = false, plainauth = false, loginauth = false, googleauth = false;
-			bool deprecatesauth = false;
+			bool cramauth = false, plainauth = false, digestmd5auth = false, gssapiauth = false;
+			bool kerberosauth = false;
 			AuthenticationMethods AM = new AuthenticationMethods();
-			string devStrTest = string.Empty;
+			string CAPAList = string.Empty;
 
-			if(POP3RServer(POP3ServerResponse) == true) MakeCAPAList(ref devStrTest);
+			if(POP3RServer(POP3ServerResponse) == true) MakeCAPAList(ref CAPAList);
 			else POP3ServerResponse = string.Empty;
 			for(int i=0;i<3;i++)
 			{
 				string MString = string.Empty;
 				string APOPResponse = string.Empty;
-				bool NonSupportedMethod = true;
+				bool SupportedMethod = true;
 				switch(i)
 				{
 					case 0:
 					{
-						AM.POP3GetSASL(devStrTest, out plainauth, out loginauth, out googleauth, out cramauth, out deprecatesauth);
+						AM.POP3GetSASL(CAPAList, out plainauth, out digestmd5auth, out gssapiauth, out cramauth, out kerberosauth);
 
 						switch(POP3AuthenticationMode)
 						{
@@ -657,8 +654,8 @@ namespace ExchangeConnector
 							}
 							case 1:
 							{
-								NonSupportedMethod = user;
-								if(NonSupportedMethod == true)
+								SupportedMethod = user;
+								if(SupportedMethod == true)
 									MString = "USER " + POP3User + "\r\n";
 								else
 									MString = "QUIT\r\n";
@@ -670,7 +667,7 @@ namespace ExchangeConnector
 								if(APOPResponse == string.Empty)
 								{
 									MString = "QUIT\r\n";
-									NonSupportedMethod = false;
+									SupportedMethod = false;
 								}
 								else
 								{
@@ -681,8 +678,8 @@ namespace ExchangeConnector
 							}
 							case 3:
 							{
-								NonSupportedMethod = cramauth;
-										if(NonSupportedMethod == true)
+								SupportedMethod = cramauth;
+										if(SupportedMethod == true)
 									MString = "AUTH CRAM-MD5\r\n";
 								else
 									MString = "QUIT\r\n";
@@ -690,8 +687,8 @@ namespace ExchangeConnector
 							}
 							case 4:
 							{
-								NonSupportedMethod = plainauth;
-								if(NonSupportedMethod == true)
+								SupportedMethod = plainauth;
+								if(SupportedMethod == true)
 									MString = "AUTH PLAIN\r\n";
 								else
 									MString = "QUIT\r\n";
@@ -699,20 +696,20 @@ namespace ExchangeConnector
 							}
 							case 5:
 							{
-								NonSupportedMethod = loginauth;
+								SupportedMethod = digestmd5auth;
 								MString = "QUIT\r\n";
 								break;
 							}
 
 							case 6:
 							{
-								NonSupportedMethod = googleauth;
+								SupportedMethod = gssapiauth;
 								MString = "QUIT\r\n";
 								break;
 							}
 							case 7:
 							{
-								NonSupportedMethod = deprecatesauth;
+								SupportedMethod = kerberosauth;
 								MString = "QUIT\r\n";
 								break;
 							}
@@ -778,7 +775,7 @@ namespace ExchangeConnector
 						return ErrorCode * -1; 
 					}
 					
-					if(NonSupportedMethod == false)
+					if(SupportedMethod == false)
 					{
 						POP3Client.Close();
 						string StrMessageInfo = "Unsupported authentication mechanism.\r\nServer: " + POP3Addr + ":" + POP3Port + ".\r\nUser: " + POP3User;
@@ -908,33 +905,33 @@ namespace ExchangeConnector
 //Connect thanks Exchange server
 				for(int i=0;i<4;i++)
 				{
-					string MessageFrom = string.Empty;
+					string SMTPCommand = string.Empty;
 					switch(i)
 					{
 						case 0:
 						{
-							MessageFrom = "HELO " + GetFQDN() + "\r\n";
+							SMTPCommand = "HELO " + GetFQDN() + "\r\n";
 							break;
 						}
 						case 1:
 						{
-							MessageFrom = "MAIL FROM: " + MailFrom + "\r\n";
+							SMTPCommand = "MAIL FROM: " + MailFrom + "\r\n";
 							break;
 						}
 						case 2:
 						{
-							MessageFrom = "RCPT TO: " + TmpRecipient + "\r\n";
+							SMTPCommand = "RCPT TO: " + TmpRecipient + "\r\n";
 							break;
 						}
 						case 3:
 						{
-							MessageFrom = "DATA\r\n";
+							SMTPCommand = "DATA\r\n";
 							break;
 						}
 					}
 					if(SMTPRServer(ServerResponse, ref srvRetCode) == true)
 					{
-						WriteBuffer = SMTPenc.GetBytes(MessageFrom);
+						WriteBuffer = SMTPenc.GetBytes(SMTPCommand);
 						SMTPStream.Write(WriteBuffer, 0 ,WriteBuffer.Length);
 						ServerResponse = SMTPstrReader.ReadLine();
 					}
@@ -1089,7 +1086,7 @@ namespace ExchangeConnector
 								WrongMessageFlag = false;
 //NOTE: EXCHANGE RETURN STRING WITH INDEX WHEN USE FETCH COMMAND IMAP4
 
-								POP3_IMAP4_RetryMessage(IMAPIndex);
+								POP3_IMAP4_RetrieveMessage(IMAPIndex);
 								MessageHeader = POP3_IMAP4_GETHeader(ref HeaderKeepPoint, out StrErrorInfo);
 								string MessageFrom = MIMEExtratFROM(MessageHeader);
 								string MessageTO = MIMEExtratParameter(MessageHeader, "To");
@@ -1180,20 +1177,16 @@ namespace ExchangeConnector
 									{
 										System.Collections.ArrayList CatchAllCustHeaderList = new System.Collections.ArrayList();
 										CatchAllCustHeaderList.AddRange(SplitItems(CatchAllCustomHeaderList, ','));
-										foreach(var Item in CatchAllCustHeaderList)
+										foreach(string HeaderStrVal in CatchAllCustHeaderList)
 										{
-											string myHeader = (string)Item;
-											string HeaderStrVal = myHeader.ToString();
 											if(HeaderStrVal.Length > 0) MessageAllTo = MessageAllTo + MIMEExtratToCcBbc(MessageHeader, HeaderStrVal) + ",";
 										}
 									}
 									
 									System.Collections.ArrayList MessageAllToAddress = new System.Collections.ArrayList();
 									MessageAllToAddress.AddRange(SplitItems(MessageAllTo, ','));
-									foreach(var Item in MessageAllToAddress)
+									foreach(string StrVal in MessageAllToAddress)
 									{
-										string mystr = (string)Item;
-										string StrVal = mystr.ToString();
 										if(ActiveDirectory.ExistADAddress(StrVal) == true && isEmail(StrVal) == true) SMTPRecipientList.Add(StrVal);
 									}
 
@@ -1321,9 +1314,9 @@ namespace ExchangeConnector
 												{
 													WrongMessageFlag = true;
 													DeletedMessageForceFlag = SMTPDeleteUnableMessage;
-													string DevStr = string.Empty;
-													if(SMTPDeleteUnableMessage == true) DevStr = " and deleted";
-													StrMessageInfo = "Delivery not authorized, message refused" + DevStr + ". (Recipient:\r\nMail From: " + MessageFrom + "\r\n" + ToInfo + ".\r\nDetails: " + SMTPerrorMessage;
+													string DeletedInfo = string.Empty;
+													if(SMTPDeleteUnableMessage == true) DeletedInfo = " and deleted";
+													StrMessageInfo = "Delivery not authorized, message refused" + DeletedInfo + ". (Recipient:\r\nMail From: " + MessageFrom + "\r\n" + ToInfo + ".\r\nDetails: " + SMTPerrorMessage;
 												}
 												if (SilenteNotify == false) EventReg.EventNotify(StrMessageInfo, ErrorCode);
 												StrErrorInfo = "Error code: " + ErrorCode + ". Description: " + StrMessageInfo;
@@ -1455,7 +1448,7 @@ namespace ExchangeConnector
 			return RetCode;
 		}
 		
-		private void POP3_IMAP4_RetryMessage(int index)
+		private void POP3_IMAP4_RetrieveMessage(int index)
 		{
 			string Msg = "RETR " + index + "\r\n";
 			if(ImapMode == true)
@@ -1592,10 +1585,10 @@ namespace ExchangeConnector
 					
 					if(POP3ServerResponse.ToUpper().Contains("* SEARCH ") == true) 
 					{	
-						string PointDeRepere = POP3ServerResponse.Substring(9, POP3ServerResponse.Length - 9);
-						if(PointDeRepere.Length < 1)	return 0;
+						string SearchIDs = POP3ServerResponse.Substring(9, POP3ServerResponse.Length - 9);
+						if(SearchIDs.Length < 1)	return 0;
 						char[] sep = {' '};
-						IDList.AddRange(PointDeRepere.Split(sep, StringSplitOptions.None));
+						IDList.AddRange(SearchIDs.Split(sep, StringSplitOptions.None));
 						return IDList.Count - 1;
 					}
 					i++; //stop in the absence of "OK SEARCH" end
