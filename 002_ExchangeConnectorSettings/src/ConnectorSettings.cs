@@ -364,7 +364,7 @@ namespace ExchangeConnectorSettings
                                 // Only the first character is the mode. For "2,X-Original-To" the
                                 // mode is 2 and the header list is "X-Original-To". A non-digit
                                 // first character gives mode 0.
-                                AutoDetectRecipient[i] = Convert.ToByte(ResultUsersTable[i, 11].ToString().Substring(0, 1));
+                                AutoDetectRecipient[i] = Convert.ToByte(ResultUsersTable[i, 11].Substring(0, 1));
                             }
                             catch { AutoDetectRecipient[i] = 0; }
 
@@ -372,9 +372,9 @@ namespace ExchangeConnectorSettings
                             {
                                 // The header list is taken only when the second character is a
                                 // comma. A value such as "2" alone leaves the list empty.
-                                if ((ResultUsersTable[i, 11].ToString().Length > 1) && (ResultUsersTable[i, 11].ToString().Substring(1, 1) == ","))
+                                if ((ResultUsersTable[i, 11].Length > 1) && (ResultUsersTable[i, 11].Substring(1, 1) == ","))
                                 {
-                                    CustomHeadersList[i] = ResultUsersTable[i, 11].ToString().Substring(2);
+                                    CustomHeadersList[i] = ResultUsersTable[i, 11].Substring(2);
                                 }
                             }
                             catch
@@ -519,15 +519,15 @@ namespace ExchangeConnectorSettings
                     try
                     {
                         // The first digit is the mode. Text after "x," is the custom header list.
-                        AutoDetectRecipient[0] = Convert.ToByte(OutputUserSettings[11].ToString().Substring(0, 1));
+                        AutoDetectRecipient[0] = Convert.ToByte(OutputUserSettings[11].Substring(0, 1));
                     }
                     catch { AutoDetectRecipient[0] = 0; }
 
                     try
                     {
-                        if ((OutputUserSettings[11].ToString().Length > 1) && (OutputUserSettings[11].ToString().Substring(1, 1) == ","))
+                        if ((OutputUserSettings[11].Length > 1) && (OutputUserSettings[11].Substring(1, 1) == ","))
                         {
-                            CustomHeadersList[0] = OutputUserSettings[11].ToString().Substring(2);
+                            CustomHeadersList[0] = OutputUserSettings[11].Substring(2);
                         }
                     }
                     catch

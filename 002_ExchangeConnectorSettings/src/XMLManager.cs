@@ -37,11 +37,11 @@ namespace ExchangeConnectorSettings {
                 }
                 
                 // writes the history elements 
-                XmlNode schedule;
+                XmlNode historyNode;
                 XmlElement messageMatrix;
                 XmlAttribute Attrr;                
                 for (int i = 0; i < InID.Count; i++) {
-                    schedule = doc.SelectSingleNode("//maildownloadHistory");
+                    historyNode = doc.SelectSingleNode("//maildownloadHistory");
                     messageMatrix = doc.CreateElement("message");
                     Attrr = doc.CreateAttribute("id");
                     Attrr.Value = InID[i].ToString();
@@ -52,7 +52,7 @@ namespace ExchangeConnectorSettings {
                     Attrr = doc.CreateAttribute("datetime");
                     Attrr.Value = InDateTime[i].ToString();
                     messageMatrix.Attributes.Append(Attrr);
-                    schedule.InsertAfter(messageMatrix, schedule.LastChild);
+                    historyNode.InsertAfter(messageMatrix, historyNode.LastChild);
                 }
                 doc.Save(XMLPathFile);
                 doc = null;
