@@ -63,7 +63,7 @@ namespace sharpService
 		/// Clear-history state: 0 idle, 1 requested, 2 picked up by a download pass, 3 clearing. A
 		/// failed download resets it to 0, which drops a pending request.
 		/// </summary>
-		static private byte ClearHistoryProcessRequired = (byte)0;
+		static private byte ClearHistoryProcessRequired = 0;
 				
 		
 		private static ExchangeConnector.ExchangeConnectorClass[] MailObject;
@@ -334,7 +334,6 @@ namespace sharpService
 			threads = new Thread[nThreads];
             for (int i = 0; i < threads.Length; i++)
 			{
-				ParameterizedThreadStart pTaskConnector = new ParameterizedThreadStart(Start);
 				threads[i] = new Thread(new ParameterizedThreadStart(Start));
 				threads[i].Priority = ThreadPriority.Normal;
 				// The thread index is the dThread column the worker will process.
@@ -406,7 +405,7 @@ namespace sharpService
 					if (IsBusyDownloadFlag[dThread[i,value]] == false)
 					{
 						// A manual download ignores the weekly schedule.
-						bool readmail = CheckHours[System.Convert.ToInt32(System.DateTime.Now.Hour), System.Convert.ToInt32(System.DateTime.Now.DayOfWeek)] || ManualProcessInProgress;
+						bool readmail = CheckHours[System.DateTime.Now.Hour, System.Convert.ToInt32(System.DateTime.Now.DayOfWeek)] || ManualProcessInProgress;
 			
 						IsBusyDownloadFlag[dThread[i,value]] = true;
 						try
@@ -628,11 +627,11 @@ namespace sharpService
 								ArraySetting.Add(UserSettingsObject.Getmailbox_name[j] + ":" + UserSettingsObject.GetserverName[j] + "§" + UserSettingsObject.Getenable[j].ToString() + "§" + UserSettingsObject.GetdaysToLeaveOnServer[j].ToString() + "§" + UserSettingsObject.GetleaveMsgOnPOP3Server[j].ToString());
 							}
 							MailHistoryObject.ClearHistory(ArraySetting);
-							if (File.Exists((string)System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector\FailureHistory.xml"))
+							if (File.Exists(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector\FailureHistory.xml"))
 							{	
 								try
 								{
-									File.Delete((string)System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector\FailureHistory.xml");
+									File.Delete(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector\FailureHistory.xml");
 								}
 								catch
 								{
@@ -641,7 +640,7 @@ namespace sharpService
 							
 							ClearHistoryProcessRequired = 0;
 							string strMessage = "The mail download history is been cleaned.";
-							EventReg.EventNotify(strMessage, 0, 2);
+							EventReg.EventNotify(strMessage, 0, (byte)EventReg.eLogEntryType.INFORMATION);
 							LoggerManager("Time : " + System.DateTime.Now + ". " + strMessage + "\r\n");						
 						}
 					}
@@ -672,7 +671,7 @@ namespace sharpService
 			{
 				if (!LoggerInfo.Length.Equals(0))
 				{
-					string strFileName = (string)System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector\EventLog.log";
+					string strFileName = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\VELTADOR\POP3 conneX Exchange Connector\EventLog.log";
 					// The header is written only when the file is first created. Later calls
 					// append.
 					if (!File.Exists(strFileName))
