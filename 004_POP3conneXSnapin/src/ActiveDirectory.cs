@@ -192,7 +192,7 @@ namespace POP3.conneX.Snapin
                         // one is reported.
                         foreach (DirectoryEntry ch in container.Children)
                         {
-                            OrgName = ch.Name.ToString();
+                            OrgName = ch.Name;
                         }
                     }
                     OrgName = OrgName.Replace("CN=", "");

@@ -130,9 +130,8 @@ namespace POP3.conneX.Snapin
 
             if (FileSize > 0 && PropertyValidator.SetEnableEventLog)
             {
-                DialogResult dr = new DialogResult();
                 // The default button is No. Cancel leaves the file untouched.
-                dr = MessageBox.Show("Do you want save a copy of Event Logging contents before deleting it?", "VELTADOR POP3conneX",
+                DialogResult dr = MessageBox.Show("Do you want save a copy of Event Logging contents before deleting it?", "VELTADOR POP3conneX",
                         MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 
                 /*-----------------------------------------------------------*/

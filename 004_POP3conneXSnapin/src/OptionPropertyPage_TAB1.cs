@@ -15,7 +15,6 @@ namespace POP3.conneX.Snapin
         public OptionPropertyPage_TAB1()
         {
             // Initialize the data
-            SelectionFormView CreateView = new SelectionFormView();
 
             // Initialize the page properties
             this.Title = "General";

@@ -12,7 +12,6 @@ namespace POP3.conneX.Snapin
         public OptionPropertyPage_TAB2()
         {
             // Initialize the data
-            SelectionFormView CreateView = new SelectionFormView();
 
             // Initialize the page properties
             this.Title = "Miscellaneous";

@@ -11,10 +11,9 @@ namespace POP3.conneX.Snapin
 
         public OptionPropertyPage_TAB3()
         {
-            SelectionFormView view = new SelectionFormView();
             this.Title = "NULL";
             this.optionPropertiesControl = new OptionPropertyControl_TAB3(this);
-            this.Control = (System.Windows.Forms.Control)this.optionPropertiesControl;
+            this.Control = this.optionPropertiesControl;
 
             base.HelpTopic = "pop3connex.chm::html/ConfigurationOfTheConnector_GrabPage.htm";
         }

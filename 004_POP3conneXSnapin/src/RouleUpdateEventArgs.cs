@@ -4,24 +4,24 @@ namespace POP3.conneX.Snapin
 
     public class RouleUpdateEventArgs : EventArgs
     {
-        private string m1;
-        private string m2;
+        private string recipient;
+        private string roule;
 
         /// <summary>
         /// The first argument becomes pRecipient and the second pRoule; both are strings, so
         /// swapped arguments still compile.
         /// </summary>
-        public RouleUpdateEventArgs(string s1, string s2)
+        public RouleUpdateEventArgs(string routingRecipient, string routingRoule)
         {
-            this.m1 = s1;
-            this.m2 = s2;
+            this.recipient = routingRecipient;
+            this.roule = routingRoule;
         }
 
         public string pRecipient
         {
             get
             {
-                return this.m1;
+                return this.recipient;
             }
         }
 
@@ -29,7 +29,7 @@ namespace POP3.conneX.Snapin
         {
             get
             {
-                return this.m2;
+                return this.roule;
             }
         }
     }

@@ -7,26 +7,26 @@ namespace POP3.conneX.Snapin
     /// </summary>
     public class RoulesUpdateEventArgs : EventArgs
     {
-        private string m1;
-        private string m2;
+        private string recipients;
+        private string roules;
 
-        public RoulesUpdateEventArgs(string s1, string s2)
+        public RoulesUpdateEventArgs(string routingRecipients, string routingRoules)
         {
-            m1 = s1;
-            m2 = s2;
+            recipients = routingRecipients;
+            roules = routingRoules;
         }
         public string pRecipients
         {
             get
             {
-                return m1;
+                return recipients;
             }
         }
         public string pRoules
         {
             get
             {
-                return m2;
+                return roules;
             }
         }
 

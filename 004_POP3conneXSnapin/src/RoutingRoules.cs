@@ -105,8 +105,8 @@ namespace POP3.conneX.Snapin
                     {
                         ListViewItem item1 = new ListViewItem(ALRoutingRecipients[i].ToString());
                         // The second column shows the rule at the same index as the recipient.
-                        ListViewItem.ListViewSubItem Recipients_18 = new ListViewItem.ListViewSubItem(item1, ALRoutingRules[i].ToString());
-                        item1.SubItems.Add(Recipients_18);
+                        ListViewItem.ListViewSubItem RuleSubItem = new ListViewItem.ListViewSubItem(item1, ALRoutingRules[i].ToString());
+                        item1.SubItems.Add(RuleSubItem);
                         listView1.Items.Add(item1);
                     }
                 }
@@ -318,8 +318,7 @@ namespace POP3.conneX.Snapin
 
                 if (listView1.SelectedIndices.Count == 1)
                 {
-                    DialogResult dr = new DialogResult();
-                    dr = MessageBox.Show("Are you shure to delete this rule?", "VELTADOR POP3conneX", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                    DialogResult dr = MessageBox.Show("Are you shure to delete this rule?", "VELTADOR POP3conneX", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                     if (dr == DialogResult.Yes)
                     {
                         // Removed at the same index from both lists to keep them paired.
@@ -330,14 +329,12 @@ namespace POP3.conneX.Snapin
                 }
                 else if (listView1.SelectedIndices.Count == ALRoutingRecipients.Count)
                 {
-                    DialogResult dr2 = new DialogResult();
-                    dr2 = MessageBox.Show("Delete all rules?", "VELTADOR POP3conneX", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                    DialogResult dr2 = MessageBox.Show("Delete all rules?", "VELTADOR POP3conneX", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                     if (dr2 == DialogResult.Yes) { ALRoutingRecipients.Clear(); ALRoutingRules.Clear(); InitListView(); }
                 }
                 else
                 {
-                    DialogResult dr3 = new DialogResult();
-                    dr3 = MessageBox.Show("Delete selected rules?", "VELTADOR POP3conneX", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                    DialogResult dr3 = MessageBox.Show("Delete selected rules?", "VELTADOR POP3conneX", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                     if (dr3 == DialogResult.Yes)
                     {
                         // For a subset, the lists are rebuilt from the shown rows that are not

@@ -3,62 +3,62 @@ using System;
 namespace POP3.conneX.Snapin
 {
     /// <summary>
-    /// Bundles the Recipient page's input: M1 recipient, M2 auto-detect mode, M3 routing
-    /// recipients, M4 routing rules, M5 custom header list, in that constructor order.
+    /// Bundles the Recipient page's input: recipient, auto-detect mode, routing recipients,
+    /// routing rules and custom header list, in that constructor order.
     /// </summary>
     public class SettingTAB2UpdateEventArgs : EventArgs
     {
-        private string m1;
-        private byte m2;
-        private string m3;
-        private string m4;
-        private string m5;
+        private string recipient;
+        private byte autoDetectRecipient;
+        private string routingRecipients;
+        private string routingRules;
+        private string customHeaderList;
 
         /// <summary>
         /// Arguments are stored without checks or copying; the order must match
         /// UserPropertyPage_TAB2's call.
         /// </summary>
-        public SettingTAB2UpdateEventArgs(string s1, byte s2, string s3, string s4, string s5)
+        public SettingTAB2UpdateEventArgs(string pRecipient, byte pAutoDetectRecipient, string pRoutingRecipients, string pRoutingRules, string pCustomHeaderList)
         {
-            m1 = s1;
-            m2 = s2;
-            m3 = s3;
-            m4 = s4;
-            m5 = s5;
+            recipient = pRecipient;
+            autoDetectRecipient = pAutoDetectRecipient;
+            routingRecipients = pRoutingRecipients;
+            routingRules = pRoutingRules;
+            customHeaderList = pCustomHeaderList;
         }
-        public string M1
+        public string Recipient
         {
             get
             {
-                return m1;
+                return recipient;
             }
         }
-        public byte M2
+        public byte AutoDetectRecipient
         {
             get
             {
-                return m2;
+                return autoDetectRecipient;
             }
         }
-        public string M3
+        public string RoutingRecipients
         {
             get
             {
-                return m3;
+                return routingRecipients;
             }
         }
-        public string M4
+        public string RoutingRules
         {
             get
             {
-                return m4;
+                return routingRules;
             }
         }
-        public string M5
+        public string CustomHeaderList
         {
             get
             {
-                return m5;
+                return customHeaderList;
             }
         }
 

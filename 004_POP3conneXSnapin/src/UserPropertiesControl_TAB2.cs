@@ -253,7 +253,7 @@ namespace POP3.conneX.Snapin {
             this.Dock = System.Windows.Forms.DockStyle.Fill;
 
             StringBuilder StBThemeColor = new StringBuilder(512);
-            int i = GetCurrentThemeName(StBThemeColor, StBThemeColor.Capacity, null, 0, null, 0);
+            GetCurrentThemeName(StBThemeColor, StBThemeColor.Capacity, null, 0, null, 0);
 
             // An empty theme name means no visual style is active, so the classic control color is
             // used.
@@ -316,11 +316,11 @@ namespace POP3.conneX.Snapin {
         }
 
         private void cmdUser_Click(object sender, EventArgs e) {
-            RoutingRoules RTr1 = new RoutingRoules(sRoutingRecipients, sRoutingRules);
-            RTr1.RoulesUpdated += new RoutingRoules.RoulesUpdateHandler(RoutingRoules_ButtonClicked);
-            RTr1.Activate();
-            RTr1.ShowDialog();
-            RTr1.Dispose();
+            RoutingRoules RoutingRoulesForm = new RoutingRoules(sRoutingRecipients, sRoutingRules);
+            RoutingRoulesForm.RoulesUpdated += new RoutingRoules.RoulesUpdateHandler(RoutingRoules_ButtonClicked);
+            RoutingRoulesForm.Activate();
+            RoutingRoulesForm.ShowDialog();
+            RoutingRoulesForm.Dispose();
 
         }
 

@@ -107,7 +107,6 @@ namespace POP3.conneX.Snapin
                                      string RoutingRecipient,
                                      string RoutingRules)
         {
-            SelectionFormView ui = new SelectionFormView();
             Title = "General";
 
             MEMMailboxName = pMEMMailboxName;
@@ -234,11 +233,11 @@ namespace POP3.conneX.Snapin
     
         public void UserPropertyPage_TAB2_ButtonApplyClicked(object sender, SettingTAB2UpdateEventArgs e)
         {
-            sRecipient = e.M1;
-            sAutoDetectRecipient = e.M2;
-            sRoutingRecipients = e.M3;
-            sRoutingRules = e.M4;
-            sCustomHeaderList = e.M5;
+            sRecipient = e.Recipient;
+            sAutoDetectRecipient = e.AutoDetectRecipient;
+            sRoutingRecipients = e.RoutingRecipients;
+            sRoutingRules = e.RoutingRules;
+            sCustomHeaderList = e.CustomHeaderList;
 
             Dirty = true;
             OnApply();

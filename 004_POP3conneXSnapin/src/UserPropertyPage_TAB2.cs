@@ -25,7 +25,6 @@ namespace POP3.conneX.Snapin
             String RoutingRecipient, String RoutingRules)
         {
             // Initialize the data
-            SelectionFormView CreateView = new SelectionFormView();
 
             // Initialize the page properties                                                                  
             this.Title = "Recipient";
@@ -73,7 +72,6 @@ namespace POP3.conneX.Snapin
                 }
 
        
-                PropertyValidator sValid = new PropertyValidator();
                 // A recipient is required only when auto-detect is 0; sRecipient must not be null
                 // here, or Length throws.
                 if (userPropertiesControl.sRecipient.Length.Equals(0) && userPropertiesControl.sAutoDetectRecipient == 0)
