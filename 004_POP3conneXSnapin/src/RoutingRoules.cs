@@ -217,10 +217,10 @@ namespace POP3.conneX.Snapin
                     string EditRecipient = listView1.Items[p].Text;
                     string EditRule = listView1.Items[p].SubItems[1].Text;
 
-                    Routing_roule bDataUpdate = new Routing_roule(EditRecipient, EditRule);
-                    bDataUpdate.RouleUpdated += new Routing_roule.RouleUpdateHandler(Routing_roule_ButtonClicked);
-                    bDataUpdate.Activate();
-                    bDataUpdate.ShowDialog();
+                    Routing_roule RouleForm = new Routing_roule(EditRecipient, EditRule);
+                    RouleForm.RouleUpdated += new Routing_roule.RouleUpdateHandler(Routing_roule_ButtonClicked);
+                    RouleForm.Activate();
+                    RouleForm.ShowDialog();
 
                     // The child dialog reports its values through RouleUpdated. The fields checked
                     // here hold whatever it last set.
@@ -265,10 +265,10 @@ namespace POP3.conneX.Snapin
         private void AddUser()
         {
 
-            Routing_roule bData = new Routing_roule(string.Empty, string.Empty);
-            bData.RouleUpdated += new Routing_roule.RouleUpdateHandler(Routing_roule_ButtonClicked);
-            bData.Activate();
-            bData.ShowDialog();
+            Routing_roule RouleForm = new Routing_roule(string.Empty, string.Empty);
+            RouleForm.RouleUpdated += new Routing_roule.RouleUpdateHandler(Routing_roule_ButtonClicked);
+            RouleForm.Activate();
+            RouleForm.ShowDialog();
 
             if (sRoutingRecipient != string.Empty && sRoutingRule != string.Empty)
             {
