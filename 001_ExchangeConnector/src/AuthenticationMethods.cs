@@ -78,9 +78,9 @@ namespace ExchangeConnector
             AuthenticationCRAM_MD5 = false;
             AuthenticationKERBEROS_V4 = false;
             // Capability names are compared without regard to case.
-            if (CAPAStr.ToUpper().Contains("AUTH=") == true)
+            CAPAStr = CAPAStr.ToUpper();
+            if (CAPAStr.Contains("AUTH=") == true)
             {
-                CAPAStr = CAPAStr.ToUpper();
                 if (CAPAStr.Contains("AUTH=PLAIN") == true)
                     AuthenticationPLAIN = true;
                 if (CAPAStr.Contains("AUTH=DIGEST-MD5") == true)
