@@ -114,14 +114,24 @@ public static class Hosts
         return m.Invoke(target, args);
     }
 
-    /// <summary>A one-shot SMTP peer that refuses RCPT with the given reply and accepts the rest.</summary>
-    public static int RefusingSmtp(string reply)
+    /// <summary>A loopback peer that serves its first connection with serve, then stops listening; returns its port.</summary>
+    static int OneShotPeer(Action<TcpClient> serve)
     {
         TcpListener l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
         new Thread(() =>
         {
-            using (TcpClient c = l.AcceptTcpClient())
+            using (TcpClient c = l.AcceptTcpClient()) serve(c);
+            l.Stop();
+        }) { IsBackground = true }.Start();
+        return ((IPEndPoint)l.LocalEndpoint).Port;
+    }
+
+    /// <summary>A one-shot SMTP peer that refuses RCPT with the given reply and accepts the rest.</summary>
+    public static int RefusingSmtp(string reply)
+    {
+        return OneShotPeer(c =>
+        {
             using (StreamReader r = new StreamReader(c.GetStream()))
             {
                 Stream s = c.GetStream();
@@ -129,21 +139,16 @@ public static class Hosts
                 s.Write(hello, 0, hello.Length);
                 byte[] no = Encoding.ASCII.GetBytes(reply + "\r\n"), ok = Encoding.ASCII.GetBytes("250 ok\r\n");
                 string line;
-                try { while ((line = r.ReadLine()) != null) s.Write(line.StartsWith("RCPT") ? no : ok, 0, (line.StartsWith("RCPT") ? no : ok).Length); } catch { }
+                try { while ((line = r.ReadLine()) != null) { byte[] answer = line.StartsWith("RCPT") ? no : ok; s.Write(answer, 0, answer.Length); } } catch { }
             }
-            l.Stop();
-        }) { IsBackground = true }.Start();
-        return ((IPEndPoint)l.LocalEndpoint).Port;
+        });
     }
 
     /// <summary>A one-shot peer before the POP3 host that hands on each server line as edit returns it; null drops the connection.</summary>
     public static int Pop3Proxy(Func<string, string> edit)
     {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        new Thread(() =>
+        return OneShotPeer(c =>
         {
-            using (TcpClient c = l.AcceptTcpClient())
             using (TcpClient d = new TcpClient("127.0.0.1", Convert.ToInt32(Pop3Port)))
             {
                 Stream s = c.GetStream();
@@ -153,8 +158,6 @@ public static class Hosts
                 string line;
                 try { while ((line = r.ReadLine()) != null && (line = edit(line)) != null) { byte[] b = latin.GetBytes(line + "\r\n"); s.Write(b, 0, b.Length); } } catch { }
             }
-            l.Stop();
-        }) { IsBackground = true }.Start();
-        return ((IPEndPoint)l.LocalEndpoint).Port;
+        });
     }
 }
